@@ -1,0 +1,14 @@
+using System.ServiceProcess;
+
+namespace Talraria3Service
+{
+    static class Program
+    {
+        static void Main()
+        {
+            // The single service hosted by this process.
+            ServiceBase[] Service1 = new ServiceBase[] { new Talraria3() };
+            ServiceBase.Run(Service1);
+        }
+    }
+}

@@ -535,15 +535,4 @@ namespace DalvoVio {
         }
     }
     #endregion
-    #region delegates
-    /// <summary>
-    /// Event handler called when an TalraRia device is found
-    /// </summary>
-    public delegate void TalraRiaFoundEventHandler(Object sender, EventArgs talraRiaFoundEventArgs);
-
-    public delegate void TalraRiaCharateristicsChangedEventHandler(Object sender, EventArgs talraRiaCharateristicsChangedEventArgs);
-
-    public delegate void TalraRiaKeyChangedEventHandler(Object sender, EventArgs talraRiakeyChangedEventArgs);
- 
-    #endregion
 }

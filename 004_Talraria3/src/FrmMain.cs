@@ -173,10 +173,13 @@ namespace Talraria3
             {
                 // Show FrmChoise et choisir le profile par defaut
 
-                FrmChoiceDefaultProfile choiceDefaultProfile = new FrmChoiceDefaultProfile();
+                FrmDefaultProfile choiceDefaultProfile = new FrmDefaultProfile();
+                Dictionary<string, TalraRiaProfile> defaultProfiles = new Dictionary<string, TalraRiaProfile>();
+                new XTalraRiaProfile(XAccessManager.GetDefaultProfileListXAccess()).readProfiles(defaultProfiles);
+                choiceDefaultProfile.Profiles = defaultProfiles;
                 choiceDefaultProfile.ShowDialog();
 
-                TalraRiaProfile chosen = choiceDefaultProfile.Chosen;
+                TalraRiaProfile chosen = choiceDefaultProfile.DefaultProfile;
 
                 // The chosen profile is stored under NoProcessName, which is the key
                 // SeletctProfileFromContext falls back to.
@@ -202,7 +205,7 @@ namespace Talraria3
 
             if (valueReturned == false)
             {
-                string template = BaseForm.TranslateString(this, "messageUserProfileFile" + xTalraRiaProfile.XAccess.ComplitePath);
+                string template = string.Format(BaseForm.TranslateString(this, "messageUserProfileFile"), xTalraRiaProfile.XAccess.ComplitePath);
                 MessageBox.Show(template, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return valueReturned;
             }

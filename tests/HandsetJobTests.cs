@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Talraria3.Tests
@@ -19,23 +21,27 @@ namespace Talraria3.Tests
             return dir;
         }
 
-        /// <summary>Starts the emulator on a script and the program through stubs/start.sh; returns the program's output.</summary>
-        internal static string RunWithHandset(string script, string workDir, int seconds, params string[] command)
+        /// <summary>
+        /// Starts the emulator on a script and, once it is plugged, the program (its application
+        /// data folder and working folder workDir, on the X display given, if any); returns the
+        /// program's output followed by the emulator's.
+        /// </summary>
+        internal static string RunWithHandset(string script, string workDir, int seconds, string display, params string[] command)
         {
             string state = Path.Combine(workDir, "handset-state");
             string scriptFile = Path.Combine(workDir, "handset-script");
             File.WriteAllText(scriptFile, script);
-            Process emulator = Start("python3", workDir, state, Path.Combine(Root, "stubs", "handset", "handset.py"), scriptFile);
+            Process emulator = Start("python3", workDir, state, null, Path.Combine(Root, "stubs", "handset", "handset.py"), scriptFile);
             string plugged = emulator.StandardOutput.ReadLine();
-            Process program = Start(Path.Combine(Root, "stubs", "start.sh"), workDir, state, command);
-            System.Threading.Tasks.Task<string> output = program.StandardOutput.ReadToEndAsync();
+            Process program = Start(command[0], workDir, state, display, command.Skip(1).ToArray());
+            Task<string> output = program.StandardOutput.ReadToEndAsync();
             emulator.WaitForExit(seconds * 1000);
             program.StandardInput.Close();
             if (!program.WaitForExit(3000)) program.Kill();
             return output.Result + plugged + emulator.StandardOutput.ReadToEnd();
         }
 
-        static Process Start(string file, string workDir, string state, params string[] args)
+        static Process Start(string file, string workDir, string state, string display, params string[] args)
         {
             ProcessStartInfo info = new ProcessStartInfo(file, string.Join(" ", args));
             info.WorkingDirectory = workDir;
@@ -43,6 +49,9 @@ namespace Talraria3.Tests
             info.RedirectStandardOutput = true;
             info.RedirectStandardInput = true;
             info.EnvironmentVariables["TALRARIA_HANDSET"] = state;
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = workDir;
+            info.EnvironmentVariables["TMPDIR"] = workDir;
+            if (display != null) info.EnvironmentVariables["DISPLAY"] = display;
             return Process.Start(info);
         }
 
@@ -58,7 +67,7 @@ namespace Talraria3.Tests
         {
             string dir = NewFolder();
             string output = RunWithHandset("sleep 3\npress A1\nrelease\npress M_LEFT\nrelease\npress A1\nrelease\nsleep 1\nquit\n",
-                dir, 30, "mono", Path.Combine(Root, "examples", "bin", "Debug", "net48", "DalvoVioExample.exe"));
+                dir, 30, null, Path.Combine(Root, "stubs", "start.sh"), "mono", Path.Combine(Root, "examples", "bin", "Debug", "net48", "DalvoVioExample.exe"));
             Assert.Contains("handset found", output);
             Assert.Contains("key change: M_LEFT", output);
             int first = output.IndexOf("sequence: A1\n");
@@ -70,8 +79,8 @@ namespace Talraria3.Tests
         public void ServiceFindsTheHandsetLogsItsRemovalAndFindsItAgain()
         {
             string dir = NewFolder();
-            string output = RunWithHandset("sleep 8\nunplug\nsleep 1\nplug\nsleep 8\nquit\n", dir, 40,
-                "mono-service", "--no-daemon", "-l:" + Path.Combine(dir, "lock"), "-d:" + dir,
+            string output = RunWithHandset("sleep 8\nunplug\nsleep 1\nplug\nsleep 8\nquit\n", dir, 40, null,
+                Path.Combine(Root, "stubs", "start.sh"), "mono-service", "--no-daemon", "-l:" + Path.Combine(dir, "lock"), "-d:" + dir,
                 Path.Combine(Root, "005_Talraria3Service", "bin", "Debug", "net48", "Talraria3Service.exe"));
             Assert.Contains("received ask characteristics", output);
             string log = File.ReadAllText(Path.Combine(dir, "Talraria3.log.txt"));
@@ -79,6 +88,32 @@ namespace Talraria3.Tests
             int removed = log.IndexOf("Talraria removed !");
             Assert.True(removed > 0, log);
             Assert.True(log.IndexOf("Characteristics changed !", removed) > removed, log);
+        }
+    
+
+        [Fact]
+        public void HandsetKeysRunTheDefaultProfileActionsThroughTheHandset()
+        {
+            string dir = NewFolder();
+            string appData = Path.Combine(dir, "Elmevia", "Talraria3");
+            Directory.CreateDirectory(appData);
+            string list = File.ReadAllText(Path.Combine(Root, "004_Talraria3", "data", "DefaultProfileList.aml2"));
+            File.WriteAllText(Path.Combine(appData, "UserProfiles.aml2"), list.Replace("<TalraRiaProfiles>", "<TalraRiaProfiles DefaultProfile=\"Default\">").Replace("ProcessName=\"Office\"", "ProcessName=\"Default\""));
+            string display = ":" + new Random().Next(100, 900);
+            Process xvfb = Process.Start("Xvfb", display + " -screen 0 1024x768x24");
+            try
+            {
+                string output = RunWithHandset("sleep 12\npress A1\nrelease\npress C3\nrelease\nrotor clock 3\nsleep 2\nquit\n",
+                    dir, 60, display, Path.Combine(Root, "stubs", "talraria3.sh"));
+                string[] reports = output.Split('\n').Where(line => line.StartsWith("received HID key report")).ToArray();
+                Assert.Equal(new[] {
+                    "received HID key report modifiers [LCtrl] usages [0x06]", "received HID key report modifiers [] usages []",
+                    "received HID key report modifiers [] usages [0x51]", "received HID key report modifiers [] usages []" }, reports);
+            }
+            finally
+            {
+                xvfb.Kill();
+            }
         }
     }
 }

@@ -1,0 +1,31 @@
+#!/usr/bin/env bash
+# STAND-IN launcher, not part of the product: does what the Windows setup does (puts
+# UserProfiles.aml2 and DefaultProfileList.aml2 into the user's application data folder,
+# $XDG_CONFIG_HOME or ~/.config, under Elmevia/Talraria3, when they are absent), starts Xvfb when
+# there is no display, and runs Talraria3.exe from its build folder through stubs/start.sh, so
+# that NorsaFen finds Elmevia/Talraria3/language below the working folder. Switches (-T,
+# -L culture, -H) pass through; with -S the program runs under mono-service, in the foreground.
+set -euo pipefail
+here=$(cd "$(dirname "$0")" && pwd)
+out="$here/../004_Talraria3/bin/Debug/net48"
+appdata="${XDG_CONFIG_HOME:-$HOME/.config}/Elmevia/Talraria3"
+mkdir -p "$appdata"
+for file in UserProfiles.aml2 DefaultProfileList.aml2; do
+  [ -f "$appdata/$file" ] || cp "$out/data/$file" "$appdata/$file"
+done
+cd "$out"
+# mono runs under the program's name, as Talraria3.exe does on Windows, so that a second copy
+# counts the first among the processes named Talraria3
+bin="${TMPDIR:-/tmp}/talraria3-bin"
+mkdir -p "$bin"
+ln -sf "$(command -v mono)" "$bin/Talraria3"
+run=("$bin/Talraria3" Talraria3.exe)
+for arg in "$@"; do
+  case "${arg^^}" in -S|-SERVICE)
+    run=(mono-service --no-daemon "-l:${TMPDIR:-/tmp}/talraria3-service.lock" "-d:$PWD" Talraria3.exe) ;;
+  esac
+done
+if [ -z "${DISPLAY:-}" ]; then
+  exec xvfb-run -a -s "-screen 0 1024x768x24" "$here/start.sh" "${run[@]}" "$@"
+fi
+exec "$here/start.sh" "${run[@]}" "$@"

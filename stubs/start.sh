@@ -8,7 +8,7 @@ here=$(cd "$(dirname "$0")" && pwd)
 lib="$here/win32/libtalrariastub.so"
 if [ ! -f "$lib" ] || [ -n "$(find "$here/win32" -name "*.c" -newer "$lib")" ]; then
   gcc -shared -fPIC -O2 $(pkg-config --cflags mono-2) $(pkg-config --cflags x11 2>/dev/null) \
-      -o "$lib" "$here"/win32/*.c $(pkg-config --libs x11 xtst 2>/dev/null)
+      -o "$lib" "$here"/win32/*.c $(pkg-config --libs x11 xtst xres 2>/dev/null)
 fi
 config="$here/win32/mono.config"
 maps=""

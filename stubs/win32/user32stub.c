@@ -1,8 +1,9 @@
 /*
  * STAND-IN, not part of the product: the user32 functions that Talraria3 declares, answered on
  * the X display ($DISPLAY). The foreground window is the X input focus, its process id the
- * _NET_WM_PID property of it or of a window above it, its class the WM_CLASS class; key and
- * mouse events go through the XTest extension. Built into libtalrariastub.so by stubs/start.sh.
+ * _NET_WM_PID property of it or of a window above it (else, for windows without it such as
+ * Mono's, the pid that the X-Resource extension gives for the window's client), its class the
+ * WM_CLASS class; key and mouse events go through the XTest extension. Built into libtalrariastub.so by stubs/start.sh.
  */
 #include <pthread.h>
 #include <stdio.h>
@@ -11,6 +12,7 @@
 #include <X11/Xatom.h>
 #include <X11/Xutil.h>
 #include <X11/keysym.h>
+#include <X11/extensions/XRes.h>
 #include <X11/extensions/XTest.h>
 
 static Display *display;
@@ -48,6 +50,9 @@ unsigned int GetWindowThreadProcessId(void *hwnd, unsigned int *processId)
     unsigned long items, after;
     unsigned char *data = NULL;
     Window w = (Window)hwnd;
+    XResClientIdSpec spec;
+    XResClientIdValue *ids = NULL;
+    long count = 0;
     *processId = 0;
     pthread_mutex_lock(&lock);
     if (open_display()) {
@@ -58,6 +63,12 @@ unsigned int GetWindowThreadProcessId(void *hwnd, unsigned int *processId)
                 XFree(data);
                 data = NULL;
             }
+        }
+        spec.client = (XID)hwnd;
+        spec.mask = XRES_CLIENT_ID_PID_MASK;
+        if (*processId == 0 && XResQueryClientIds(display, 1, &spec, &count, &ids) == Success) {
+            if (count > 0 && XResGetClientPid(&ids[0]) > 0) *processId = (unsigned int)XResGetClientPid(&ids[0]);
+            XResClientIdsDestroy(count, ids);
         }
     }
     pthread_mutex_unlock(&lock);

@@ -89,7 +89,6 @@ namespace Talraria3.Tests
             Assert.True(removed > 0, log);
             Assert.True(log.IndexOf("Characteristics changed !", removed) > removed, log);
         }
-    
 
         [Fact]
         public void HandsetKeysRunTheDefaultProfileActionsThroughTheHandset()

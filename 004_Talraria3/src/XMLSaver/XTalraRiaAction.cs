@@ -33,21 +33,28 @@ namespace Talraria3.XMLSaver
         /// </summary>
         internal bool IsActionExist(TalraRiaProfile talraRiaProfile, TalraRiaAction talraRiaAction)
         {
-            XmlNode xProfile = XTalraRiaProfile.GetXmlNode(m_XAccess, talraRiaProfile);
+            return findChild(XTalraRiaProfile.GetXmlNode(m_XAccess, talraRiaProfile), xmlAction, talraRiaAction.talraRiaKey) != null;
+        }
+
+        /// <summary>
+        /// Le premier element de ce nom sous le profil dont l'entete porte cette touche, null s'il n'y en a pas
+        /// </summary>
+        internal static XmlNode findChild(XmlNode xProfile, string elementName, TalraRiaKeyPress talraRiaKey)
+        {
             if (xProfile == null)
             {
-                return false;
+                return null;
             }
             foreach (XmlNode xNode in xProfile.ChildNodes)
             {
                 string name;
                 TalraRiaKeyPress keyPress;
-                if (xNode.Name == xmlAction && readHeader(xNode, out name, out keyPress) != null && keyPress == talraRiaAction.talraRiaKey)
+                if (xNode.Name == elementName && readHeader(xNode, out name, out keyPress) != null && keyPress == talraRiaKey)
                 {
-                    return true;
+                    return xNode;
                 }
             }
-            return false;
+            return null;
         }
 
         internal XmlElement makeActionElement(TalraRiaAction talraRiaAction)

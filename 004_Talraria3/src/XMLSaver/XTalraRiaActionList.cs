@@ -41,24 +41,14 @@ namespace Talraria3.XMLSaver
         /// </summary>
         public bool Remove(TalraRiaProfile talraRiaProfile, TalraRiaActionList talraRiaActionList, bool SaeveAfterAction = true)
         {
-            XmlNode xProfile = XTalraRiaProfile.GetXmlNode(m_XAccess, talraRiaProfile);
-            if (xProfile == null)
+            XmlNode xActionList = XTalraRiaAction.findChild(XTalraRiaProfile.GetXmlNode(m_XAccess, talraRiaProfile), xmlActionList, talraRiaActionList.talraRiaKey);
+            if (xActionList == null)
             {
                 return false;
             }
-            foreach (XmlNode xNode in xProfile.ChildNodes)
-            {
-                string name;
-                TalraRiaKeyPress keyPress;
-                if (xNode.Name == xmlActionList && XTalraRiaAction.readHeader(xNode, out name, out keyPress) != null
-                    && keyPress == talraRiaActionList.talraRiaKey)
-                {
-                    xProfile.RemoveChild(xNode);
-                    if (SaeveAfterAction) m_XAccess.Save();
-                    return true;
-                }
-            }
-            return false;
+            xActionList.ParentNode.RemoveChild(xActionList);
+            if (SaeveAfterAction) m_XAccess.Save();
+            return true;
         }
 
         internal XmlElement makeActionList(TalraRiaActionList talraRiaActionList)
@@ -82,16 +72,12 @@ namespace Talraria3.XMLSaver
         /// </summary>
         internal TalraRiaActionList readActionList(XmlNode xActionList)
         {
-            string name;
-            TalraRiaKeyPress keyPress;
-            XmlNode xLastHeader = XTalraRiaAction.readHeader(xActionList, out name, out keyPress);
-            if (xLastHeader == null)
+            XmlNode xLastHeader;
+            TalraRiaActionList talraRiaActionList = newActionList(xActionList, out xLastHeader);
+            if (talraRiaActionList == null)
             {
                 return null;
             }
-            TalraRiaActionList talraRiaActionList = new TalraRiaActionList();
-            talraRiaActionList.Name = name;
-            talraRiaActionList.talraRiaKey = keyPress;
             for (XmlNode xAction = xLastHeader.NextSibling; xAction != null; xAction = xAction.NextSibling)
             {
                 TalraRiaAction action = readAction(xAction);
@@ -134,16 +120,12 @@ namespace Talraria3.XMLSaver
         /// </summary>
         internal TalraRiaActionList readAndConvertAction(XmlNode xAction)
         {
-            string name;
-            TalraRiaKeyPress keyPress;
-            XmlNode xLastHeader = XTalraRiaAction.readHeader(xAction, out name, out keyPress);
-            if (xLastHeader == null)
+            XmlNode xLastHeader;
+            TalraRiaActionList talraRiaActionList = newActionList(xAction, out xLastHeader);
+            if (talraRiaActionList == null)
             {
                 return null;
             }
-            TalraRiaActionList talraRiaActionList = new TalraRiaActionList();
-            talraRiaActionList.Name = name;
-            talraRiaActionList.talraRiaKey = keyPress;
             string type = ((XmlElement)xAction).GetAttribute(XTalraRiaAction.xmlAction_Type);
             if (type == XTalraRiaAction.xmlActionType_KeyBoard)
                 return new XTalraRiaKeyBoardAction(m_XAccess).readAndConvertKeyBoardAction(xLastHeader, talraRiaActionList);
@@ -152,6 +134,25 @@ namespace Talraria3.XMLSaver
             if (type == XTalraRiaAction.xmlActionType_Pause)
                 return new XTalraRiaPauseAction(m_XAccess).readAndConvertPauseAction(xLastHeader, talraRiaActionList);
             return null;
+        }
+    
+
+        /// <summary>
+        /// Une liste vide du nom et de la touche de l'entete de l'element, null si l'entete est mal formee
+        /// </summary>
+        private static TalraRiaActionList newActionList(XmlNode xElement, out XmlNode xLastHeader)
+        {
+            string name;
+            TalraRiaKeyPress keyPress;
+            xLastHeader = XTalraRiaAction.readHeader(xElement, out name, out keyPress);
+            if (xLastHeader == null)
+            {
+                return null;
+            }
+            TalraRiaActionList talraRiaActionList = new TalraRiaActionList();
+            talraRiaActionList.Name = name;
+            talraRiaActionList.talraRiaKey = keyPress;
+            return talraRiaActionList;
         }
     }
 }

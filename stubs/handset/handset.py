@@ -18,8 +18,9 @@ KEYS = {'A1': 0x1, 'A2': 0x2, 'A3': 0x4, 'B1': 0x8, 'B2': 0x10, 'B3': 0x20, 'C1'
         'R_UP': 0x200000, 'R_DOWN': 0x400000, 'L_RIGHT': 0x800000, 'L_LEFT': 0x1000000,
         'M_RIGHT': 0x2000000, 'M_LEFT': 0x4000000, 'R_CLOCK': 0x8000000, 'R_ACLOCK': 0x10000000}
 MODIFIERS = ['LCtrl', 'LShift', 'LAlt', 'LGui', 'RCtrl', 'RShift', 'RAlt', 'RGui']
+FIRMWARE = os.environ.get('TALRARIA_FIRMWARE', '3.0.1')  # below 3 the program sends keys through user32
 CHARACTERISTICS = [('N', b'TalraRia Keypad\0'), ('H', b'TalraRia\0'), ('S', b'EMU-0001\0'),
-                   ('T', bytes([0x64])), ('W', b'3.0.1\0'), ('P', b'1.0\0'), ('I', b'')]
+                   ('T', bytes([0x64])), ('W', FIRMWARE.encode() + b'\0'), ('P', b'1.0\0'), ('I', b'')]
 VID, PID = int(os.environ.get('TALRARIA_VID', '1209'), 16), int(os.environ.get('TALRARIA_PID', '3a03'), 16)
 STATE = os.environ.get('TALRARIA_HANDSET', '/tmp/talraria-handset')
 lock = threading.Lock()

@@ -79,7 +79,7 @@ namespace Talraria3.Tests
         public void ServiceFindsTheHandsetLogsItsRemovalAndFindsItAgain()
         {
             string dir = NewFolder();
-            string output = RunWithHandset("sleep 8\nunplug\nsleep 1\nplug\nsleep 8\nquit\n", dir, 40, null,
+            string output = RunWithHandset("await\nsleep 1\nunplug\nsleep 1\nplug\nawait\nsleep 1\nquit\n", dir, 40, null,
                 Path.Combine(Root, "stubs", "start.sh"), "mono-service", "--no-daemon", "-l:" + Path.Combine(dir, "lock"), "-d:" + dir,
                 Path.Combine(Root, "005_Talraria3Service", "bin", "Debug", "net48", "Talraria3Service.exe"));
             Assert.Contains("received ask characteristics", output);
@@ -102,7 +102,7 @@ namespace Talraria3.Tests
             Process xvfb = Process.Start("Xvfb", display + " -screen 0 1024x768x24");
             try
             {
-                string output = RunWithHandset("sleep 12\npress A1\nrelease\npress C3\nrelease\nrotor clock 3\nsleep 2\nquit\n",
+                string output = RunWithHandset("await\nsleep 1\npress A1\nrelease\npress C3\nrelease\nrotor clock 3\nsleep 2\nquit\n",
                     dir, 60, display, Path.Combine(Root, "stubs", "talraria3.sh"));
                 string[] reports = output.Split('\n').Where(line => line.StartsWith("received HID key report")).ToArray();
                 Assert.Equal(new[] {

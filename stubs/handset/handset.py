@@ -9,6 +9,7 @@ Commands, one a line, from standard input or the files given as arguments:
   release                    key report NO_KEY
   rotor clock|aclock [N]     N rotor steps
   unplug / plug              remove the handset (the program's reads fail) / plug it again
+  await                      wait (60 s at most) until the program asks for the characteristics
   sleep SECONDS, quit        # starts a comment
 """
 import os, select, sys, threading, time, tty
@@ -24,6 +25,7 @@ CHARACTERISTICS = [('N', b'TalraRia Keypad\0'), ('H', b'TalraRia\0'), ('S', b'EM
 VID, PID = int(os.environ.get('TALRARIA_VID', '1209'), 16), int(os.environ.get('TALRARIA_PID', '3a03'), 16)
 STATE = os.environ.get('TALRARIA_HANDSET', '/tmp/talraria-handset')
 lock = threading.Lock()
+asked = threading.Event()
 master = listener = None
 
 
@@ -52,6 +54,7 @@ def received(data):
         say('received bad frame ' + data.hex())
     elif key == 'S':
         say('received ask characteristics')
+        asked.set()
         for sub, text in CHARACTERISTICS:
             send(frame(b'S', sub.encode(), text))
     elif key == 'H':
@@ -131,6 +134,9 @@ def command(line):
         plug()
     elif verb == 'unplug':
         unplug()
+    elif verb == 'await':
+        asked.wait(60)
+        asked.clear()
     elif verb == 'sleep':
         time.sleep(float(rest[0]))
     elif verb == 'quit':

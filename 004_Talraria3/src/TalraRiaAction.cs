@@ -27,10 +27,7 @@ namespace Talraria3
         DoubleLeft,
         DoubleRight
     }
-}
 
-namespace Talraria3
-{
     /// <summary>
     /// Base des actions (clavier, souris, pause) : un nom et la touche TalraRia qui les declenche
     /// </summary>

@@ -14,16 +14,23 @@ for file in UserProfiles.aml2 DefaultProfileList.aml2; do
   [ -f "$appdata/$file" ] || cp "$out/data/$file" "$appdata/$file"
 done
 cd "$out"
-# mono runs under the program's name, as Talraria3.exe does on Windows, so that a second copy
-# counts the first among the processes named Talraria3
+# Mono names another process after its executable file: mono runs from a link (or a copy) named
+# Talraria3, as Talraria3.exe does on Windows, so that a second copy counts the first among the
+# processes named Talraria3
 bin="${TMPDIR:-/tmp}/talraria3-bin"
 mkdir -p "$bin"
-ln -sf "$(command -v mono)" "$bin/Talraria3"
+mono=$(readlink -f "$(command -v mono)")
+[ "$bin/Talraria3" -ef "$mono" ] || ln -f "$mono" "$bin/Talraria3" 2>/dev/null || cp "$mono" "$bin/Talraria3"
 run=("$bin/Talraria3" Talraria3.exe)
+previous=""
 for arg in "$@"; do
   case "${arg^^}" in -S|-SERVICE)
     run=(mono-service --no-daemon "-l:${TMPDIR:-/tmp}/talraria3-service.lock" "-d:$PWD" Talraria3.exe) ;;
   esac
+  # Mono's Application.CurrentCulture is the UI culture, which the program sets to the installed
+  # one: that one follows LANG, so -L culture sets LANG too
+  case "${previous^^}" in -L|-LANGUAGE) export LANG="${arg/-/_}" ;; esac
+  previous="$arg"
 done
 if [ -z "${DISPLAY:-}" ]; then
   exec xvfb-run -a -s "-screen 0 1024x768x24" "$here/start.sh" "${run[@]}" "$@"

@@ -93,8 +93,12 @@ namespace Talraria3.XMLSaver
         {
             string name;
             TalraRiaKeyPress keyPress;
+            if (xAction.Name != XTalraRiaAction.xmlAction)
+            {
+                return null;
+            }
             XmlNode xLastHeader = XTalraRiaAction.readHeader(xAction, out name, out keyPress);
-            if (xAction.Name != XTalraRiaAction.xmlAction || xLastHeader == null)
+            if (xLastHeader == null)
             {
                 return null;
             }

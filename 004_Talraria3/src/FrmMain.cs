@@ -547,6 +547,9 @@ namespace Talraria3
             this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowOnly;
 
+            // The window exists before any thread reports to it, so that their events are invoked
+            // on this thread (Mono loads a form created by its showing before it knows its thread)
+            this.CreateHandle();
 
             this.lastProcessInfo = new Talraria3.ProcessTool.LastProcessInfo();
             this.lastProcessInfo.OnProcessInfoChangeEvent += new LastProcessInfo.delegateOnProcessInfoChange(lastProcessInfo_OnProcessInfoChangeEvent);

@@ -1545,6 +1545,8 @@ namespace Talraria3
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // Mono's NotifyIcon does not join the container it is given
+                notifyIconTalraRia.Dispose();
             }
             base.Dispose (disposing);
         }

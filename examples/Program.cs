@@ -20,11 +20,12 @@ namespace DalvoVioExample
             manager.OnTalraRiaFound += (sender, args) =>
             {
                 Console.WriteLine("handset found");
-                manager.StartReceiveData();
                 hook.install();
+                manager.StartReceiveData();
             };
             manager.FindTalraRiaHandset();
             Console.In.ReadToEnd();
+            hook.unInstall();
             manager.Dispose();
             Environment.Exit(0);
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows.Forms;
 using DalvoVio;
 using DalvoVio.CompleteSequence;
 using Xunit;
@@ -53,7 +54,8 @@ namespace Talraria3.Tests
         [Fact]
         public void HidKeyTrameCarriesTheUsbReport()
         {
-            byte[] usb = { 0x02, 0, 0x04, 0, 0, 0, 0, 0 };
+            byte[] usb = TalraRiaKeyBoardAction.makeUsbKeyReport(new List<Keys> { Keys.Shift | Keys.A, Keys.OemMinus, Keys.NumPad1 });
+            Assert.Equal(new byte[] { 0x02, 0, 0x04, 0x2D, 0x59, 0, 0, 0 }, usb);
             TalraRiaTrame trame = TalraRiaTrame.createHIDKeyTrame(usb);
             TalraRiaInputReport input = new TalraRiaInputReport(null);
             TalraRiaOutputReport output = new TalraRiaOutputReport((HIDDevice)null);

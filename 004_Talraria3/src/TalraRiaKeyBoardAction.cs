@@ -129,6 +129,8 @@ namespace Talraria3
             if (code >= Keys.A && code <= Keys.Z) return (byte)(0x04 + (code - Keys.A));
             if (code >= Keys.D1 && code <= Keys.D9) return (byte)(0x1E + (code - Keys.D1));
             if (code >= Keys.F1 && code <= Keys.F12) return (byte)(0x3A + (code - Keys.F1));
+            if (code >= Keys.F13 && code <= Keys.F24) return (byte)(0x68 + (code - Keys.F13));
+            if (code >= Keys.NumPad1 && code <= Keys.NumPad9) return (byte)(0x59 + (code - Keys.NumPad1));
             switch (code)
             {
                 case Keys.D0: return 0x27;
@@ -137,6 +139,22 @@ namespace Talraria3
                 case Keys.Back: return 0x2A;
                 case Keys.Tab: return 0x2B;
                 case Keys.Space: return 0x2C;
+                case Keys.OemMinus: return 0x2D;
+                case Keys.Oemplus: return 0x2E;
+                case Keys.OemOpenBrackets: return 0x2F;
+                case Keys.OemCloseBrackets: return 0x30;
+                case Keys.OemPipe: return 0x31;
+                case Keys.OemSemicolon: return 0x33;
+                case Keys.OemQuotes: return 0x34;
+                case Keys.Oemtilde: return 0x35;
+                case Keys.Oemcomma: return 0x36;
+                case Keys.OemPeriod: return 0x37;
+                case Keys.OemQuestion: return 0x38;
+                case Keys.CapsLock: return 0x39;
+                case Keys.PrintScreen: return 0x46;
+                case Keys.Scroll: return 0x47;
+                case Keys.Pause:
+                case Keys.Cancel: return 0x48;
                 case Keys.Insert: return 0x49;
                 case Keys.Home: return 0x4A;
                 case Keys.PageUp: return 0x4B;
@@ -147,6 +165,23 @@ namespace Talraria3
                 case Keys.Left: return 0x50;
                 case Keys.Down: return 0x51;
                 case Keys.Up: return 0x52;
+                case Keys.NumLock: return 0x53;
+                case Keys.Divide: return 0x54;
+                case Keys.Multiply: return 0x55;
+                case Keys.Subtract: return 0x56;
+                case Keys.Add: return 0x57;
+                case Keys.NumPad0: return 0x62;
+                case Keys.Decimal: return 0x63;
+                case Keys.OemBackslash: return 0x64;
+                case Keys.Apps: return 0x65;
+                case Keys.Execute: return 0x74;
+                case Keys.Help: return 0x75;
+                case Keys.Select: return 0x77;
+                case Keys.VolumeMute: return 0x7F;
+                case Keys.VolumeUp: return 0x80;
+                case Keys.VolumeDown: return 0x81;
+                case Keys.Separator: return 0x85;
+                case Keys.Clear: return 0x9C;
             }
             return 0;
         }

@@ -4,7 +4,7 @@
  * stubs/handset. The emulator writes its state file (path of its pseudo-terminal, vendor id,
  * product id) to $TALRARIA_HANDSET, default /tmp/talraria-handset; while that file exists one
  * HID device is enumerated. CreateFile opens the pseudo-terminal through Mono's own MonoIO.Open,
- * so that a FileStream accepts the handle. Built by stubs/build.sh; Mono finds it by dllmap.
+ * so that a FileStream accepts the handle. Built by stubs/start.sh; Mono finds it by dllmap.
  */
 #include <errno.h>
 #include <stdio.h>

@@ -13,7 +13,6 @@ namespace Talraria3.ProcessTool
     public class CurrentProcess
     {
         private static CurrentProcess m_Instance;
-        private ProcessInfo m_ProcessInfo = new ProcessInfo(string.Empty, string.Empty);
 
         private CurrentProcess()
         {
@@ -66,11 +65,11 @@ namespace Talraria3.ProcessTool
         }
 
         /// <summary>
-        /// Retient le programme au premier plan
+        /// Appelee quand le programme au premier plan change : rien n'y est retenu, il se lit par
+        /// GetCurrentProcessInfo
         /// </summary>
         public void SetCurrentProcess()
         {
-            m_ProcessInfo = GetCurrentProcessInfo;
         }
 
         /// <summary>

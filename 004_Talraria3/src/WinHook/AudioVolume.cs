@@ -3,23 +3,20 @@ using System;
 namespace Talraria3.WinHook
 {
     /// <summary>
-    /// Garde la fenetre de l'application pour le reglage du volume (singleton)
+    /// Reglage du volume, cree une fois avec la fenetre de l'application (singleton)
     /// </summary>
     public class AudioVolume
     {
         private static AudioVolume m_Instance;
-        private readonly IntPtr m_Handle;
-
-        private AudioVolume(IntPtr handle)
+        private AudioVolume()
         {
-            m_Handle = handle;
         }
 
         public static AudioVolume Instance(IntPtr handle)
         {
             if (m_Instance == null)
             {
-                m_Instance = new AudioVolume(handle);
+                m_Instance = new AudioVolume();
             }
             return m_Instance;
         }

@@ -8,7 +8,8 @@ using Xunit;
 namespace Talraria3.Tests
 {
     /// <summary>
-    /// Runs the programs as the README starts them, against the handset emulator of stubs/.
+    /// Runs the programs as the README starts them, against the handset emulator of stubs/ where
+    /// they use the handset.
     /// </summary>
     public class HandsetJobTests
     {
@@ -55,6 +56,21 @@ namespace Talraria3.Tests
             return Process.Start(info);
         }
 
+        /// <summary>Runs stubs/talraria3.sh with these switches on an X display of its own.</summary>
+        static string RunTalraria3(string script, string workDir, params string[] switches)
+        {
+            string display = ":" + new Random().Next(100, 900);
+            Process xvfb = Process.Start("Xvfb", display + " -screen 0 1024x768x24");
+            try
+            {
+                return RunWithHandset(script, workDir, 60, display, new[] { Path.Combine(Root, "stubs", "talraria3.sh") }.Concat(switches).ToArray());
+            }
+            finally
+            {
+                xvfb.Kill();
+            }
+        }
+
         internal static string NewFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -91,28 +107,46 @@ namespace Talraria3.Tests
         }
 
         [Fact]
-        public void HandsetKeysRunTheDefaultProfileActionsThroughTheHandset()
+        public void HandsetKeysRunTheDefaultProfileActionsThroughTheHandsetAfterAHiddenStart()
         {
             string dir = NewFolder();
             string appData = Path.Combine(dir, "Elmevia", "Talraria3");
             Directory.CreateDirectory(appData);
             string list = File.ReadAllText(Path.Combine(Root, "004_Talraria3", "data", "DefaultProfileList.aml2"));
             File.WriteAllText(Path.Combine(appData, "UserProfiles.aml2"), list.Replace("<TalraRiaProfiles>", "<TalraRiaProfiles DefaultProfile=\"Default\">").Replace("ProcessName=\"Office\"", "ProcessName=\"Default\""));
-            string display = ":" + new Random().Next(100, 900);
-            Process xvfb = Process.Start("Xvfb", display + " -screen 0 1024x768x24");
-            try
-            {
-                string output = RunWithHandset("await\nsleep 1\npress A1\nrelease\npress C3\nrelease\nrotor clock 3\nsleep 2\nquit\n",
-                    dir, 60, display, Path.Combine(Root, "stubs", "talraria3.sh"));
-                string[] reports = output.Split('\n').Where(line => line.StartsWith("received HID key report")).ToArray();
-                Assert.Equal(new[] {
-                    "received HID key report modifiers [LCtrl] usages [0x06]", "received HID key report modifiers [] usages []",
-                    "received HID key report modifiers [] usages [0x51]", "received HID key report modifiers [] usages []" }, reports);
-            }
-            finally
-            {
-                xvfb.Kill();
-            }
+            string output = RunTalraria3("await\nsleep 1\npress A1\nrelease\npress C3\nrelease\nrotor clock 3\nsleep 2\nquit\n", dir, "-H");
+            string[] reports = output.Split('\n').Where(line => line.StartsWith("received HID key report")).ToArray();
+            Assert.Equal(new[] {
+                "received HID key report modifiers [LCtrl] usages [0x06]", "received HID key report modifiers [] usages []",
+                "received HID key report modifiers [] usages [0x51]", "received HID key report modifiers [] usages []" }, reports);
+        }
+
+        [Fact]
+        public void ServiceSwitchRunsTheServiceClassOnTheHandset()
+        {
+            string log = Path.Combine(Root, "004_Talraria3", "bin", "Debug", "net48", "Talraria3.log.txt");
+            File.Delete(log);
+            string output = RunTalraria3("await\nsleep 1\nquit\n", NewFolder(), "-S");
+            Assert.Contains("received ask characteristics", output);
+            Assert.Contains("Talraria find !\nKeySenderTreatment.OnSendKeysList != null\nCharacteristics changed !", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void SetupStepMovesTheUserProfilesUpAndRemovesTheOldDataFolder()
+        {
+            string dir = NewFolder();
+            string data = Path.Combine(dir, "Elmevia", "Talraria3", "data");
+            Directory.CreateDirectory(Path.Combine(data, "language", "fr"));
+            File.WriteAllText(Path.Combine(data, "UserProfiles.aml2"), "<TalraRiaProfiles />");
+            File.WriteAllText(Path.Combine(data, "DefaultProfileList.aml2"), "<TalraRiaProfiles />");
+            File.WriteAllText(Path.Combine(data, "language", "fr", "Talraria3.fr.resx"), "");
+            ProcessStartInfo info = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/installutil.exe Talraria3SetupUpdateAppDataStuct.dll");
+            info.WorkingDirectory = Path.Combine(Root, "006_Talraria3SetupUpdateAppDataStuct", "bin", "Debug", "net48");
+            info.UseShellExecute = false;
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = dir;
+            Process.Start(info).WaitForExit();
+            Assert.Equal("<TalraRiaProfiles />", File.ReadAllText(Path.Combine(dir, "Elmevia", "Talraria3", "UserProfiles.aml2")));
+            Assert.False(Directory.Exists(data));
         }
     }
 }

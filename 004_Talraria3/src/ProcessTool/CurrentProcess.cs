@@ -144,17 +144,18 @@ namespace Talraria3.ProcessTool
                 ProcessInfo processInfo = CurrentProcess.GetCurrentProcessInfo;
                 if (processInfo.ToString() != last)
                 {
-                    last = processInfo.ToString();
                     try
                     {
                         if (OnProcessInfoChangeEvent != null)
                         {
                             OnProcessInfoChangeEvent(new OnProcessInfoChangeArgs(processInfo));
                         }
+                        last = processInfo.ToString();
                     }
                     catch (Exception ex)
                     {
-                        // la fenetre n'est peut etre pas encore prete : le thread continue
+                        // la fenetre n'est peut etre pas encore prete : le thread continue et
+                        // annonce de nouveau le changement
                         Console.WriteLine("LastProcessInfo : " + ex.Message);
                     }
                 }

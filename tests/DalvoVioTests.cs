@@ -74,10 +74,40 @@ namespace Talraria3.Tests
             handset.Receive((byte)'K', 0, 0x04, 0x00, 0x01, 0x08);
             handset.Receive((byte)'K', 0, 0, 0, 0, 0);
             handset.Receive((byte)'X', 0, 0x01);
+            handset.Receive((byte)'K', 0, 0, 0, 0x02, 0);
 
-            Assert.Equal(2, keys.Count);
+            Assert.Equal(3, keys.Count);
             Assert.Equal(TalraRiaKey.M_LEFT | TalraRiaKey.C3 | TalraRiaKey.B1, keys[0].TalraRiakey);
             Assert.Equal(TalraRiaKey.NO_KEY, keys[1].TalraRiakey);
+            Assert.Equal(string.Empty, keys[2].ToString());
+        }
+
+        [Fact]
+        public void CollectiveListenerWaitsWhileASingleListenerHoldsTheHandset()
+        {
+            FedHandset handset = new FedHandset();
+            System.Reflection.FieldInfo device = typeof(TalraRiaHandsetDeviceManager).GetField("talraRiaHandsetDevice",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            device.SetValue(null, handset);
+            try
+            {
+                TalraRiaHandsetDeviceManager manager = TalraRiaHandsetDeviceManager.Instance;
+                int single = 0, collective = 0;
+                TalraRiaKeyChangedEventHandler singleListener = (s, e) => single++;
+                Assert.True(manager.setSingleConnectionToOnKeyChangeEvent(singleListener));
+                Assert.True(manager.setCollectiveConnectionToOnKeyChangeEvent((s, e) => collective++));
+                handset.Receive((byte)'K', 0, 0, 0, 0, 0x01);
+                Assert.Equal(1, single);
+                Assert.Equal(0, collective);
+                Assert.True(manager.unSetSingleConnectionToOnKeyChangeEvent(singleListener));
+                handset.Receive((byte)'K', 0, 0, 0, 0, 0x01);
+                Assert.Equal(1, single);
+                Assert.Equal(1, collective);
+            }
+            finally
+            {
+                device.SetValue(null, null);
+            }
         }
 
         [Fact]
@@ -145,6 +175,8 @@ namespace Talraria3.Tests
             detector.giveNewPressedKeys(TalraRiaKey.B1);
             detector.giveNewPressedKeys(TalraRiaKey.B1 | TalraRiaKey.R_CLOCK);
             detector.giveNewPressedKeys(TalraRiaKey.B1 | TalraRiaKey.R_ACLOCK);
+            detector.giveNewPressedKeys(TalraRiaKey.B1);
+            detector.giveNewPressedKeys(TalraRiaKey.NO_KEY);
             Assert.Equal(2, done.Count);
             Assert.Equal(TalraRiaKey.B1 | TalraRiaKey.R_CLOCK, done[0].TalraRiakey);
             Assert.Equal(TalraRiaKey.B1 | TalraRiaKey.R_ACLOCK, done[1].TalraRiakey);

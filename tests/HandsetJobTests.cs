@@ -92,6 +92,23 @@ namespace Talraria3.Tests
         }
 
         [Fact]
+        public void ExampleSearchGoesOnAfterAHandsetThatCannotBeOpened()
+        {
+            string dir = NewFolder();
+            string state = Path.Combine(dir, "handset-state");
+            File.WriteAllText(state, Path.Combine(dir, "no-such-pty") + " 1209 3a03\n");
+            Process program = Start(Path.Combine(Root, "stubs", "start.sh"), dir, state, null, "mono", Path.Combine(Root, "examples", "bin", "Debug", "net48", "DalvoVioExample.exe"));
+            while (!program.StandardOutput.ReadLine().Contains("thrFindTalraRia.Start()")) { }
+            Task<string> output = program.StandardOutput.ReadToEndAsync();
+            System.Threading.Thread.Sleep(1000);
+            File.WriteAllText(Path.Combine(dir, "handset-script"), "sleep 7\npress A1\nrelease\nsleep 1\nquit\n");
+            Start("python3", dir, state, null, Path.Combine(Root, "stubs", "handset", "handset.py"), Path.Combine(dir, "handset-script")).WaitForExit(30000);
+            program.StandardInput.Close();
+            if (!program.WaitForExit(3000)) program.Kill();
+            Assert.Contains("sequence: A1\n", output.Result);
+        }
+
+        [Fact]
         public void ServiceFindsTheHandsetLogsItsRemovalAndFindsItAgain()
         {
             string dir = NewFolder();

@@ -8,6 +8,11 @@ namespace DalvoVio {
         /// Constructeur chargé d'instancier les thread
         /// </summary>
         public KeySender(TalraRiaHandsetDevice talrariadevice) {
+            // The handler is subscribed before the thread starts, so a report sent at once is queued
+            // and not dropped; Initialise then finds it set.
+            if (KeySenderTreatment.OnSendKeysList == null) {
+                KeySenderTreatment.OnSendKeysList += new KeySenderTreatment.ReceivedKeysList(KeySenderTreatment.keysReceived);
+            }
             // The sending thread starts as soon as the object is built and gets the device as its
             // start argument.
             threadSendKey = new Thread(new ParameterizedThreadStart(KeySenderTreatment.SendKeyTreatment));

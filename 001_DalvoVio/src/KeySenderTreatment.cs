@@ -28,8 +28,8 @@ namespace DalvoVio{
         // PointerToDelegate
         public delegate void ReceivedKeysList(TalraRiaOutputReport talraRiaOutputReport);
         /// <summary>
-        /// Null until the first Initialise subscribes keysReceived; reports sent before that are
-        /// not queued.
+        /// Null until the first KeySender or Initialise subscribes keysReceived; reports sent before
+        /// that are not queued.
         /// </summary>
         public static  KeySenderTreatment.ReceivedKeysList OnSendKeysList = null;
 

@@ -141,7 +141,7 @@ namespace DalvoVio
             // 0x07 gives endIndex 9: message bytes 6 to 8 and ETX at 9.
             int endIndex = (Buffer[2] + Buffer[3]) + 2;
 
-            if (Buffer.Length < endIndex || Buffer[endIndex] != 0x03)
+            if (Buffer.Length <= endIndex || Buffer[endIndex] != 0x03)
             {
                 if (dataSwitch.Enabled) Console.WriteLine("ETX not Find at rang "+endIndex);
                 return;
@@ -456,10 +456,11 @@ namespace DalvoVio.CompleteSequence
         public void giveNewPressedKeys(TalraRiaKeyPress talraRiaKeyPress)
         {
             // Timeouts are checked only when a report arrives: the first report more than 1000 ms
-            // after the last rotor tick drops the keys held during rotation and both middle
-            // timestamps. countPress is kept.
+            // after the last rotor tick ends the rotor use and drops the keys held during rotation
+            // and both middle timestamps. countPress is kept.
             if (lastTimeRotorUse != new DateTime(0) && lastTimeRotorUse.AddMilliseconds(lastTimeRotorUseTimeOut) < DateTime.Now)
             {
+                rotorUse = false;
                 lastTimeM_LEFTPress = new DateTime(0);
                 lastTimeM_RIGHTPress = new DateTime(0);
                 lastTimeRotorUse = new DateTime(0);
@@ -501,7 +502,6 @@ namespace DalvoVio.CompleteSequence
             }
             else
             {
-                rotorUse = false;
                 if (keyToskip != TalraRiaKey.NO_KEY)
                 {
                     // Returns before the middle-key handling and the counting, so a skipped report
@@ -533,7 +533,8 @@ namespace DalvoVio.CompleteSequence
                     lastTimeM_RIGHTPress = DateTime.Now;
                     return;
                 }
-                // Counts every report that reaches this point, a NO_KEY release included.
+                // Counts every report that reaches this point, a NO_KEY release included, unless
+                // the rotor has been used since the last release.
                 if (!rotorUse) countPress++;
                 //Quick Assignement
                 if (countPress >= 20u)

@@ -27,16 +27,26 @@ namespace DalvoVio {
         }
 
         public void askCharacteristics() {
-            if (talraRiaHandsetDevice == null) {
-                return;
-            }
+            bool gotLock = false;
+            try {
+                // Held until the send, so a removal cannot clear the device in between.
+                Monitor.Enter(lockTalraRiaHandsetDevice, ref gotLock);
+                if (talraRiaHandsetDevice == null) {
+                    return;
+                }
 
-            TalraRiaTrame etTrame = TalraRiaTrame.createAskCharacteristicsTrame();
-            // The device's report is cast to TalraRiaOutputReport, so the device must create
-            // reports of that type.
-            TalraRiaOutputReport etReport = (TalraRiaOutputReport)talraRiaHandsetDevice.CreateOutputReport();
-            etReport.Trame = etTrame;
-            talraRiaHandsetDevice.SendReport(etReport);
+                TalraRiaTrame etTrame = TalraRiaTrame.createAskCharacteristicsTrame();
+                // The device's report is cast to TalraRiaOutputReport, so the device must create
+                // reports of that type.
+                TalraRiaOutputReport etReport = (TalraRiaOutputReport)talraRiaHandsetDevice.CreateOutputReport();
+                etReport.Trame = etTrame;
+                talraRiaHandsetDevice.SendReport(etReport);
+            }
+            finally {
+                if (gotLock) {
+                    Monitor.Exit(lockTalraRiaHandsetDevice);
+                }
+            }
         }
         #region Implementation of the singleton
         private TalraRiaHandsetDeviceManager() { }
@@ -145,9 +155,9 @@ namespace DalvoVio {
                         talraRiaHandsetDevice.Dispose();
                     }
                     talraRiaHandsetDevice = null;
-                    // The device is disposed and cleared before rethrowing, so a later search
-                    // starts from a clean state; the exception ends this search thread.
-                    throw hidde;
+                    // The device is disposed and cleared, so the next try starts from a clean
+                    // state; the search goes on after the usual wait.
+                    Console.WriteLine("TalraRiaHandsetDeviceManager.thrFindTalraRiaHandset : " + hidde.Message);
                 }
                 if (talraRiaHandsetDevice != null) {
                     // Handlers are attached before OnTalraRiaFound is raised, so a removal or
@@ -193,7 +203,7 @@ namespace DalvoVio {
                     thrFindTalraRia.Start();
                 }
                 catch (System.Threading.ThreadStateException tse) {
-                    Console.WriteLine("TalraRiaHandsetDeviceManager.FindTalraRiaHandset : Thread thrFindTalraRia is ever running! ({0})" + tse.ToString());
+                    Console.WriteLine("TalraRiaHandsetDeviceManager.FindTalraRiaHandset : Thread thrFindTalraRia is ever running! ({0})", tse.ToString());
                 }
                 catch (Exception e) {
                     Console.WriteLine("TalraRiaHandsetDeviceManager.FindTalraRiaHandset : e.Message {0}", e.Message);
@@ -297,9 +307,12 @@ namespace DalvoVio {
 
                 if (talraRiaHandsetDevice != null) {
                     // The handler is kept in collectiveAccess as well, so it can be detached and
-                    // reattached as a group around a single listener.
+                    // reattached as a group around a single listener; while a single listener
+                    // holds the device, it is attached only when that listener is removed.
                     collectiveAccess += funcToAdd;
-                    talraRiaHandsetDevice.OnKeyChanged += funcToAdd;
+                    if (singleAccess == null) {
+                        talraRiaHandsetDevice.OnKeyChanged += funcToAdd;
+                    }
                     return true;
                 }
             }
@@ -416,12 +429,21 @@ namespace DalvoVio {
         /// </summary>
         /// <param name="trame">The TalraRia trame</param>
         public void sendTrame(TalraRiaTrame trame) {
-            // The report is built before the connection check, with whatever device is held at
-            // that moment.
-            TalraRiaOutputReport etReport = new TalraRiaOutputReport(talraRiaHandsetDevice);
-            etReport.Trame = trame;
-            if (isConnected) {
-                talraRiaHandsetDevice.SendReport(etReport);
+            bool gotLock = false;
+            try {
+                // The lock keeps a removal from clearing the device between the check and the
+                // send; the report is built with whatever device is held, possibly none.
+                Monitor.Enter(lockTalraRiaHandsetDevice, ref gotLock);
+                TalraRiaOutputReport etReport = new TalraRiaOutputReport(talraRiaHandsetDevice);
+                etReport.Trame = trame;
+                if (talraRiaHandsetDevice != null) {
+                    talraRiaHandsetDevice.SendReport(etReport);
+                }
+            }
+            finally {
+                if (gotLock) {
+                    Monitor.Exit(lockTalraRiaHandsetDevice);
+                }
             }
         }
 
@@ -507,10 +529,11 @@ namespace DalvoVio {
                     return false;
                 }
                 string strFirmwareVersion = talraRiaCharacteristics.DeviceFramewareVersion;
-                // Only the first character of the firmware version is read, so a major version
-                // above 2 allows HID keys: "3.1" gives true, "2.9" gives false.
-                string strIsAbleToSendHidKey = strFirmwareVersion.Substring(0, 1);
-                Int16 value = Convert.ToInt16(strIsAbleToSendHidKey);
+                // The major version, before the first dot, is read, so a major version above 2
+                // allows HID keys: "3.1" and "10.0" give true, "2.9" or no number gives false.
+                string strIsAbleToSendHidKey = strFirmwareVersion.Split('.')[0];
+                Int16 value;
+                Int16.TryParse(strIsAbleToSendHidKey, out value);
 
                 return value > 2;
             }

@@ -304,7 +304,7 @@ namespace DalvoVio {
         /// <summary>
         /// Overload of toString
         /// </summary>
-        public virtual String ToString() {
+        public override String ToString() {
             string separator = " . ";
             string gStrResult = "";
             if (talraRiakey == TalraRiaKey.NO_KEY) {
@@ -382,9 +382,11 @@ namespace DalvoVio {
             if ((talraRiakey & TalraRiaKey.R_ACLOCK) != 0) {
                 gStrResult = gStrResult + "R_ACLOCK" + separator;
             }
-            // At least one separator is always appended when the value is not NO_KEY only if a
-            // named key or a flag is set; a value holding only unnamed bits leaves an empty string
-            // and Substring then throws.
+            // A separator is appended only for a named key or a flag; a value holding only unnamed
+            // bits gives an empty string.
+            if (gStrResult.Length == 0) {
+                return gStrResult;
+            }
             return gStrResult.Substring(0, (gStrResult.Length - separator.Length));
         }
     }

@@ -52,7 +52,9 @@ namespace DalvoVio
         {
             base.OnHandleCreated(e);
 
-			// Register to receive the Device Change messages
+			// Register to receive the Device Change messages, after releasing the registration of a
+			// previous handle
+			Win32Usb.UnregisterForUsbEvents(m_hUsbEventHandle);
             m_hUsbEventHandle = Win32Usb.RegisterForUsbEvents(this.Handle, m_gDeviceClass);
         }
 

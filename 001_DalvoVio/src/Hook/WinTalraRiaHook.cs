@@ -167,16 +167,17 @@ namespace DalvoVio.Hook
         private void emmitTalraRiaKeyChange(ref TalraRiaKeyChangedEventArgs args)
         {
 
-            // The field is read twice, here and at the call; an unsubscribe between the two reads
-            // could leave it null.
-            if (onTalraRiaKeyChangeHandlers == null)
+            // The field is read once, so an unsubscribe on another thread cannot leave it null
+            // between the check and the call.
+            DelegateCompleteTalraRiaKeySequence handlers = onTalraRiaKeyChangeHandlers;
+            if (handlers == null)
             {
                 return;
             }
 
             // Subscribers receive a new args object built from the pressed keys, not the device
             // args.
-            onTalraRiaKeyChangeHandlers(this, new CompleteTalraRiaKeySequenceEventArgs(args.talraRiaKeyPress));
+            handlers(this, new CompleteTalraRiaKeySequenceEventArgs(args.talraRiaKeyPress));
 
 
         }
@@ -208,15 +209,16 @@ namespace DalvoVio.Hook
         /// <param name="args"></param>
         private void emmitCompleteTalraRiaKeyChange(ref CompleteTalraRiaKeySequenceEventArgs args)
         {
-            // Same two reads of the field as emmitTalraRiaKeyChange.
-            if (onCompleteTalraRiaKeyChangeHandlers == null)
+            // Same single read of the field as emmitTalraRiaKeyChange.
+            DelegateCompleteTalraRiaKeySequence handlers = onCompleteTalraRiaKeyChangeHandlers;
+            if (handlers == null)
             {
                 return;
             }
 
             // Subscribers get a copy built from the detector's args, not the instance the detector
             // raised.
-            onCompleteTalraRiaKeyChangeHandlers(this, new CompleteTalraRiaKeySequenceEventArgs(args));
+            handlers(this, new CompleteTalraRiaKeySequenceEventArgs(args));
 
 
         }

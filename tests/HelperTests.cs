@@ -39,12 +39,13 @@ namespace Talraria3.Tests
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             LoggerFile.path = path;
+            LoggerFile.WriteLine(new byte[] { 0x1F, 0xA0 }, 0, 2);
             LoggerFile.WriteLine("Talraria find !");
             LoggerFile.WriteLine("{0} changed", "Characteristics");
             LoggerFile.CloseFile();
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
-                Assert.Equal("Talraria find !\nCharacteristics changed\n", new StreamReader(stream).ReadToEnd().Replace("\r", ""));
+                Assert.Equal("index 0, count 2, buffer 0x1F, 0xA0, \nTalraria find !\nCharacteristics changed\n", new StreamReader(stream).ReadToEnd().Replace("\r", ""));
             }
         }
     }

@@ -50,8 +50,7 @@ namespace DebugHelpper
 
 
         public static void WriteLine(string message) {
-            // Only this overload opens the file on demand; the format and buffer overloads need an
-            // earlier open or they dereference null.
+            // Opens the file on demand; the format and buffer overloads write through here too.
             if (streamWriter == null) { LoggerFile.openFile(ref LoggerFile.path); }
             if (streamWriter != null)
             {
@@ -62,31 +61,26 @@ namespace DebugHelpper
         }
         public static void WriteLine(string format, object arg0)
         {
-            streamWriter.WriteLine(format, arg0);
-            streamWriter.Flush();
+            WriteLine(string.Format(format, arg0));
         }
         public static void WriteLine(string format, object arg0, object arg1)
         {
-            streamWriter.WriteLine(format, arg0,arg1);
-            streamWriter.Flush();
+            WriteLine(string.Format(format, arg0,arg1));
         }
         public static void WriteLine(string format, object arg0, object arg1, object arg2)
         {
-            streamWriter.WriteLine(format, arg0, arg1, arg2);
-            streamWriter.Flush();
+            WriteLine(string.Format(format, arg0, arg1, arg2));
         }
         public static void WriteLine(byte[] buffer, int index, int count)
         {
             string listElements = "";
-            // The loop stops at count, not index + count, so for index 2 and count 5 it writes
-            // elements 2, 3 and 4.
-            for (int i = index; i < count; i++)
+            // Writes count elements from index, so for index 2 and count 5 it writes elements 2 to 6.
+            for (int i = index; i < index + count; i++)
             {
-                listElements += string.Format("0x{0}, ", buffer[i], "X");
+                listElements += string.Format("0x{0:X}, ", buffer[i]);
             }
             string message = string.Format("index {0}, count {1}, buffer {2}", index, count, listElements);
-            streamWriter.WriteLine(message);
-            streamWriter.Flush();
+            WriteLine(message);
         }
 
         public static void NewLine( int repeated = 1) {

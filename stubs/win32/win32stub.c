@@ -83,6 +83,11 @@ int HidP_GetCaps(void *data, HIDP_CAPS *caps)
     return 0x00110000;
 }
 
+/* Mono's own functions, not in its installed headers: code reached through P/Invoke runs in a
+ * GC-safe state and must enter an unsafe region before it calls into the runtime. */
+void *mono_threads_enter_gc_unsafe_region(void **stackdata);
+void mono_threads_exit_gc_unsafe_region(void *cookie, void **stackdata);
+
 static MonoMethod *monoio_method(const char *name)
 {
     MonoClass *monoIO = mono_class_from_name(mono_get_corlib(), "System.IO", "MonoIO");
@@ -99,25 +104,30 @@ void *CreateFile(const char *name, unsigned int access, unsigned int share, void
     int mode = 3 /* FileMode.Open */, fileShare = 3 /* ReadWrite */, monoError = 0;
     int fileAccess = ((access & GENERIC_READ) ? 1 : 0) | ((access & GENERIC_WRITE) ? 2 : 0);
     int options = (flags & FILE_FLAG_OVERLAPPED) ? 0x40000000 /* Asynchronous */ : 0;
-    void *args[6];
+    void *args[6], *stackdata, *cookie = mono_threads_enter_gc_unsafe_region(&stackdata), *handle;
     MonoObject *exc = NULL, *result;
     if (!open) open = monoio_method("System.IO.MonoIO:Open(string,System.IO.FileMode,System.IO.FileAccess,System.IO.FileShare,System.IO.FileOptions,System.IO.MonoIOError&)");
     args[0] = mono_string_new(mono_domain_get(), path ? path + 1 : name);
     args[1] = &mode; args[2] = &fileAccess; args[3] = &fileShare; args[4] = &options; args[5] = &monoError;
     result = mono_runtime_invoke(open, NULL, args, &exc);
-    if (exc || monoError) { errno = monoError ? monoError : 1; return (void *)-1; }
-    return *(void **)mono_object_unbox(result);
+    handle = exc || monoError ? (void *)-1 : *(void **)mono_object_unbox(result);
+    mono_threads_exit_gc_unsafe_region(cookie, &stackdata);
+    if (handle == (void *)-1) errno = monoError ? monoError : 1;
+    return handle;
 }
 
 int CloseHandle(void *handle)
 {
     static MonoMethod *close;
     int monoError = 0;
-    void *args[2] = { &handle, &monoError };
+    void *args[2] = { &handle, &monoError }, *stackdata, *cookie = mono_threads_enter_gc_unsafe_region(&stackdata);
     MonoObject *exc = NULL, *result;
+    int closed;
     if (!close) close = monoio_method("System.IO.MonoIO:Close(intptr,System.IO.MonoIOError&)");
     result = mono_runtime_invoke(close, NULL, args, &exc);
-    return !exc && *(unsigned char *)mono_object_unbox(result);
+    closed = !exc && *(unsigned char *)mono_object_unbox(result);
+    mono_threads_exit_gc_unsafe_region(cookie, &stackdata);
+    return closed;
 }
 
 void *RegisterDeviceNotification(void *hwnd, void *filter, int flags) { return (void *)1; }

@@ -39,7 +39,7 @@ namespace Talraria3.Tests
             emulator.WaitForExit(seconds * 1000);
             program.StandardInput.Close();
             if (!program.WaitForExit(3000)) program.Kill();
-            return output.Result + plugged + emulator.StandardOutput.ReadToEnd();
+            return output.Result + plugged + "\n" + emulator.StandardOutput.ReadToEnd();
         }
 
         static Process Start(string file, string workDir, string state, string display, params string[] args)
@@ -56,13 +56,21 @@ namespace Talraria3.Tests
             return Process.Start(info);
         }
 
-        /// <summary>Runs stubs/talraria3.sh with these switches on an X display of its own.</summary>
-        static string RunTalraria3(string script, string workDir, params string[] switches)
+        /// <summary>
+        /// Runs stubs/talraria3.sh with these switches on an X display of its own, while the shell
+        /// commands clicks, if any, run on that display.
+        /// </summary>
+        static string RunTalraria3(string script, string workDir, string clicks, params string[] switches)
         {
             string display = ":" + new Random().Next(100, 900);
             Process xvfb = Process.Start("Xvfb", display + " -screen 0 1024x768x24");
             try
             {
+                if (clicks != null)
+                {
+                    File.WriteAllText(Path.Combine(workDir, "clicks"), clicks);
+                    Start("bash", workDir, Path.Combine(workDir, "handset-state"), display, Path.Combine(workDir, "clicks"));
+                }
                 return RunWithHandset(script, workDir, 60, display, new[] { Path.Combine(Root, "stubs", "talraria3.sh") }.Concat(switches).ToArray());
             }
             finally
@@ -123,15 +131,21 @@ namespace Talraria3.Tests
             Assert.True(log.IndexOf("Characteristics changed !", removed) > removed, log);
         }
 
-        [Fact]
-        public void HandsetKeysRunTheDefaultProfileActionsThroughTheHandsetAfterAHiddenStart()
+        /// <summary>A new folder whose user profiles have the first listed profile as default.</summary>
+        static string DefaultProfileFolder()
         {
             string dir = NewFolder();
             string appData = Path.Combine(dir, "Elmevia", "Talraria3");
             Directory.CreateDirectory(appData);
             string list = File.ReadAllText(Path.Combine(Root, "004_Talraria3", "data", "DefaultProfileList.aml2"));
             File.WriteAllText(Path.Combine(appData, "UserProfiles.aml2"), list.Replace("<TalraRiaProfiles>", "<TalraRiaProfiles DefaultProfile=\"Default\">").Replace("ProcessName=\"Office\"", "ProcessName=\"Default\""));
-            string output = RunTalraria3("await\nsleep 1\npress A1\nrelease\npress C3\nrelease\nrotor clock 3\nsleep 2\nquit\n", dir, "-H");
+            return dir;
+        }
+
+        [Fact]
+        public void HandsetKeysRunTheDefaultProfileActionsThroughTheHandsetAfterAHiddenStart()
+        {
+            string output = RunTalraria3("await\nsleep 1\npress A1\nrelease\npress C3\nrelease\nrotor clock 3\nsleep 2\nquit\n", DefaultProfileFolder(), null, "-H");
             string[] reports = output.Split('\n').Where(line => line.StartsWith("received HID key report")).ToArray();
             Assert.Equal(new[] {
                 "received HID key report modifiers [LCtrl] usages [0x06]", "received HID key report modifiers [] usages []",
@@ -139,11 +153,20 @@ namespace Talraria3.Tests
         }
 
         [Fact]
+        public void HandsetWindowShownThenClosedLeavesTheHandsetToBeFoundAgain()
+        {
+            string output = RunTalraria3("await\nsleep 8\nunplug\nsleep 1\nplug\nawait\nsleep 1\nquit\n", DefaultProfileFolder(),
+                "w=$(xdotool search --sync --onlyvisible --name '^Talraria3, Version')\nsleep 2\nxdotool mousemove --window $w 467 239 click 1\n" +
+                "d=$(xdotool search --sync --onlyvisible --name '^TalraRia handset$')\nxdotool mousemove --window $d 238 227 click 1\n");
+            Assert.Equal(2, output.Split('\n').Count(line => line == "received ask characteristics"));
+        }
+
+        [Fact]
         public void ServiceSwitchRunsTheServiceClassOnTheHandset()
         {
             string log = Path.Combine(Root, "004_Talraria3", "bin", "Debug", "net48", "Talraria3.log.txt");
             File.Delete(log);
-            string output = RunTalraria3("await\nsleep 1\nquit\n", NewFolder(), "-S");
+            string output = RunTalraria3("await\nsleep 1\nquit\n", NewFolder(), null, "-S");
             Assert.Contains("received ask characteristics", output);
             Assert.Contains("Talraria find !\nKeySenderTreatment.OnSendKeysList != null\nCharacteristics changed !", File.ReadAllText(log));
         }

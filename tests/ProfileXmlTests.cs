@@ -36,6 +36,7 @@ namespace Talraria3.Tests
             TalraRiaKeyBoardAction keys = new TalraRiaKeyBoardAction("Copy then down");
             keys.lstEvent.Add(new KeysSequence(new List<Keys> { Keys.Control | Keys.C }));
             keys.lstEvent.Add(new KeysSequence(new List<Keys> { Keys.Down }));
+            keys.lstEvent[1].PressKeysDuring = 120;
             TalraRiaActionList list = new TalraRiaActionList(keys);
             list.talraRiaKey = new TalraRiaKeyPress(TalraRiaKey.M_LEFT | TalraRiaKey.A1);
             TalraRiaPauseAction pause = new TalraRiaPauseAction("Wait");
@@ -66,6 +67,7 @@ namespace Talraria3.Tests
             TalraRiaKeyBoardAction readKeys = Assert.IsType<TalraRiaKeyBoardAction>(readList[0]);
             Assert.Equal(Keys.Control | Keys.C, readKeys.lstEvent[0].lstKeys[0]);
             Assert.Equal(Keys.Down, readKeys.lstEvent[1].lstKeys[0]);
+            Assert.Equal(120, readKeys.lstEvent[1].PressKeysDuring);
             Assert.Equal(TimeSpan.FromMilliseconds(250), Assert.IsType<TalraRiaPauseAction>(readList[1]).Timeout);
             TalraRiaMouseAction readMouse = Assert.IsType<TalraRiaMouseAction>(readList[2]);
             Assert.Equal(new[] { 40, 70 }, new[] { readMouse.X, readMouse.Y });
@@ -106,7 +108,7 @@ namespace Talraria3.Tests
                 "<TalraRiaProfiles><Profile Name='Old' ProcessName='old' RotorSensiblity='2'>" +
                 "<Action Type='KeyBoard'><Name>Copy paste</Name><KeyPress>1</KeyPress><IsLongPress>False</IsLongPress>" +
                 "<lstEvent><KeysSequence><PressKeysDuring>50</PressKeysDuring><Keys>Ctrl+C</Keys></KeysSequence>" +
-                "<KeysSequence><PressKeysDuring>50</PressKeysDuring><Keys>Ctrl+V</Keys></KeysSequence></lstEvent><sequenceTime>100</sequenceTime></Action>" +
+                "<KeysSequence><PressKeysDuring>80</PressKeysDuring><Keys>Ctrl+V</Keys></KeysSequence></lstEvent><sequenceTime>100</sequenceTime></Action>" +
                 "<Action Type='Mouse'><Name>Click</Name><KeyPress>2</KeyPress><IsLongPress>True</IsLongPress>" +
                 "<Point><X>5</X><Y>6</Y></Point><MouseButtons>right</MouseButtons></Action>" +
                 "<Action Type='Pause'><Name>Bad</Name><KeyPress>4</KeyPress><IsLongPress>False</IsLongPress><Timeout>-1</Timeout></Action>" +
@@ -120,6 +122,7 @@ namespace Talraria3.Tests
             TalraRiaActionList keys = old[new TalraRiaKeyPress(TalraRiaKey.A1)];
             Assert.Equal(2, keys.Count);
             Assert.Equal("Ctrl+C, Ctrl+V", keys.Name);
+            Assert.Equal(80, Assert.IsType<TalraRiaKeyBoardAction>(keys[1]).lstEvent[0].PressKeysDuring);
 
             TalraRiaKeyPress longB = new TalraRiaKeyPress(TalraRiaKey.A2);
             longB.IsLongPress = true;
@@ -127,8 +130,7 @@ namespace Talraria3.Tests
             Assert.Equal("Click", click.Name);
             Assert.Equal(Talraria3.MouseButtons.Right, click.MouseButton);
 
-            TalraRiaPauseAction bad = Assert.IsType<TalraRiaPauseAction>(Assert.Single(old[new TalraRiaKeyPress(TalraRiaKey.A3)]));
-            Assert.Equal(TimeSpan.FromMilliseconds(500), bad.Timeout);
+            Assert.Empty(old[new TalraRiaKeyPress(TalraRiaKey.A3)]);
         }
 
         [Fact]

@@ -34,13 +34,15 @@ namespace Talraria3
         }
 
         /// <summary>
-        /// Removing a new delegate works because delegates compare equal when they have the same
-        /// target and method.
+        /// Unsubscribes when the window closes, since the singleton's reference would keep a
+        /// finalizer from ever running. Removing a new delegate works because delegates compare
+        /// equal when they have the same target and method.
         /// </summary>
-        ~FrmDeviceCharacteristics()
+        protected override void OnFormClosed(FormClosedEventArgs e)
         {
             TalraRiaHandsetDeviceManager.Instance.OnCharacteristicsChanged -= new TalraRiaCharateristicsChangedEventHandler(OnCharacteristicsChanged);
             TalraRiaHandsetDeviceManager.Instance.unSetConnectionToOnDeviceRemoved(new EventHandler(OnDeviceRemoved));
+            base.OnFormClosed(e);
         }
 
         /// <summary>
@@ -108,7 +110,9 @@ namespace Talraria3
                 return;
             }
 
-            // The removal handler is registered again each time new characteristics arrive.
+            // The removal handler is registered again each time new characteristics arrive, in
+            // place of an earlier registration, so that closing removes the only one.
+            TalraRiaHandsetDeviceManager.Instance.unSetConnectionToOnDeviceRemoved(new EventHandler(OnDeviceRemoved));
             TalraRiaHandsetDeviceManager.Instance.setConnectionToOnDeviceRemoved(new EventHandler(OnDeviceRemoved));
 
             // Event args of any other type are ignored.

@@ -938,10 +938,11 @@ namespace Talraria3
         private void FrmMain_Load(object sender, EventArgs e)
         {
             string errMessage = string.Empty;
+            bool profileLoaded = false;
 
             try
             {
-                this.loadProfile();
+                profileLoaded = this.loadProfile();
             }
             catch (DirectoryNotFoundException dnfEx)
             {
@@ -965,6 +966,13 @@ namespace Talraria3
                 MessageBox.Show(message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 Application.Exit();
 
+                return;
+            }
+
+            // loadProfile has already told the user why the profiles could not be read.
+            if (!profileLoaded)
+            {
+                Application.Exit();
                 return;
             }
 

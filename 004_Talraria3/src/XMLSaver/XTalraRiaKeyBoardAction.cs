@@ -173,12 +173,12 @@ namespace Talraria3.XMLSaver
                 }
 
                 string strPressKeysDuring = xKeyBoardActionNode_xPressKeysDuring.InnerText;
+                int pressKeysDuring;
                 // on verifi que le texte est en conformiter avec la meduo converter
                 try
                 {
-                    // The parsed duration is only validated and then discarded; the KeysSequence
-                    // built below gets only the key list.
-                    int.Parse(strPressKeysDuring);
+                    // The parsed duration is given to the KeysSequence built below.
+                    pressKeysDuring = int.Parse(strPressKeysDuring);
                 }
                 catch (Exception ex)
                 {
@@ -264,6 +264,7 @@ namespace Talraria3.XMLSaver
                 // A sequence whose keys all failed still produces a KeysSequence with an empty
                 // list.
                 KeysSequence tmpKeysSequence = new KeysSequence(lstKeys);
+                tmpKeysSequence.PressKeysDuring = pressKeysDuring;
                 newEyTouchKeyBoardAction.lstEvent.Add(tmpKeysSequence);
             } // end for (KeyList
 
@@ -334,10 +335,11 @@ namespace Talraria3.XMLSaver
                 }
 
                 string strPressKeysDuring = xKeyBoardActionNode_xPressKeysDuring.InnerText;
+                int pressKeysDuring;
                 // on verifi que le texte est en conformiter avec la meduo converter
                 try
                 {
-                    int.Parse(strPressKeysDuring);
+                    pressKeysDuring = int.Parse(strPressKeysDuring);
                 }
                 catch (Exception ex)
                 {
@@ -415,6 +417,7 @@ namespace Talraria3.XMLSaver
                 } // end for (Keys
 
                 KeysSequence tmpKeysSequence = new KeysSequence(lstKeys);
+                tmpKeysSequence.PressKeysDuring = pressKeysDuring;
                 // The name is generated from the single sequence, so each list entry shows its own
                 // key combination.
                 TalraRiaKeyBoardAction tmpTalraRiaKeyBoardAction = new TalraRiaKeyBoardAction(string.Empty);

@@ -245,9 +245,11 @@ namespace Talraria3.XMLSaver
 		    // The mouse action takes the list's Name.
 		    TalraRiaMouseAction newTalraRiaMouseAction = new TalraRiaMouseAction(newTalraRiaActionList.Name);
 			
-			readMouseAction(xActionNode, newTalraRiaMouseAction);
-			
-			newTalraRiaActionList.Add(newTalraRiaMouseAction);
+			// A step that failed to read is left out of the list.
+			if (readMouseAction(xActionNode, newTalraRiaMouseAction) != null)
+			{
+				newTalraRiaActionList.Add(newTalraRiaMouseAction);
+			}
 			
 			return newTalraRiaActionList;
 		}

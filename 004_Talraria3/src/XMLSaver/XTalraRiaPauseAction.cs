@@ -124,11 +124,11 @@ namespace Talraria3.XMLSaver
         {
             TalraRiaPauseAction newTalraRiaPauseAction = new TalraRiaPauseAction(newTalraRiaActionList.Name);
 
-            // The return value is ignored, so a step whose timeout failed to read is still added
-            // with its default timeout.
-            readPauseAction(xActionNode, newTalraRiaPauseAction);
-
-            newTalraRiaActionList.Add(newTalraRiaPauseAction);
+            // A step whose timeout failed to read is left out of the list.
+            if (readPauseAction(xActionNode, newTalraRiaPauseAction) != null)
+            {
+                newTalraRiaActionList.Add(newTalraRiaPauseAction);
+            }
             return newTalraRiaActionList;
         }
 

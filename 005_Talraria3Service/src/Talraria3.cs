@@ -92,9 +92,8 @@ namespace Talraria3Service
             // Keeps a new object built from the event data rather than the event's own instance.
             m_talraRiaCharacteristics = new TalraRiaCharacteristics(e.talraRiaCharacteristics);
             LoggerFile.WriteLine("m_talraRiaCharacteristics");
-            // The returned string is discarded, so nothing about the characteristics reaches the
-            // log.
-            m_talraRiaCharacteristics.ToString();
+            // The characteristics themselves follow their label in the log.
+            LoggerFile.WriteLine(m_talraRiaCharacteristics.ToString());
         }
     }
 }

@@ -152,8 +152,15 @@ namespace NorsaFen
 
          ResXResourceReader l_RessourceReader = new ResXResourceReader(l_FileName);
 			
-         this.loadLanguageResXFile(this.countryDictionary, l_RessourceReader); 
-			l_RessourceReader.Close();
+			// Closed even when the fill throws, so the file is released.
+			try
+			{
+				this.loadLanguageResXFile(this.countryDictionary, l_RessourceReader); 
+			}
+			finally
+			{
+				l_RessourceReader.Close();
+			}
 			l_RessourceReader = null;
 		}
 		#endregion

@@ -118,13 +118,13 @@ namespace Talraria3SetupUpdateAppDataStucture
 
 		private void removeDirectory( string directoryFullPath )
 		{
-			if ( !Directory.Exists( directoryFullPath ) )
+			// Only an empty folder is removed; one that still holds other files is left as it is.
+			if ( !Directory.Exists( directoryFullPath ) || Directory.GetFileSystemEntries( directoryFullPath ).Length > 0 )
 				return;
 
 			try
 			{
-				// With false, the delete is not recursive. If anything is still inside the folder,
-				// an exception is raised and shown as a warning instead of removing the contents.
+				// With false, the delete is not recursive, so the contents are never removed.
 				Directory.Delete( directoryFullPath, false );
 			}
 			catch ( Exception anException )

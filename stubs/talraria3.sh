@@ -7,7 +7,7 @@
 # -L culture, -H) pass through; with -S the program runs under mono-service, in the foreground.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
-out="$here/../004_Talraria3/bin/Debug/net48"
+out="$here/../Talraria3/bin/Debug/net48"
 appdata="${XDG_CONFIG_HOME:-$HOME/.config}/Elmevia/Talraria3"
 mkdir -p "$appdata"
 for file in UserProfiles.aml2 DefaultProfileList.aml2; do

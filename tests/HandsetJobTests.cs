@@ -122,7 +122,7 @@ namespace Talraria3.Tests
             string dir = NewFolder();
             string output = RunWithHandset("await\nsleep 1\nunplug\nsleep 1\nplug\nawait\nsleep 1\nquit\n", dir, 40, null,
                 Path.Combine(Root, "stubs", "start.sh"), "mono-service", "--no-daemon", "-l:" + Path.Combine(dir, "lock"), "-d:" + dir,
-                Path.Combine(Root, "005_Talraria3Service", "bin", "Debug", "net48", "Talraria3Service.exe"));
+                Path.Combine(Root, "Talraria3Service", "bin", "Debug", "net48", "Talraria3Service.exe"));
             Assert.Contains("received ask characteristics", output);
             string log = File.ReadAllText(Path.Combine(dir, "Talraria3.log.txt"));
             Assert.Contains("Talraria find !\nKeySenderTreatment.OnSendKeysList != null\nCharacteristics changed !", log);
@@ -137,7 +137,7 @@ namespace Talraria3.Tests
             string dir = NewFolder();
             string appData = Path.Combine(dir, "Elmevia", "Talraria3");
             Directory.CreateDirectory(appData);
-            string list = File.ReadAllText(Path.Combine(Root, "004_Talraria3", "data", "DefaultProfileList.aml2"));
+            string list = File.ReadAllText(Path.Combine(Root, "Talraria3", "data", "DefaultProfileList.aml2"));
             File.WriteAllText(Path.Combine(appData, "UserProfiles.aml2"), list.Replace("<TalraRiaProfiles>", "<TalraRiaProfiles DefaultProfile=\"Default\">").Replace("ProcessName=\"Office\"", "ProcessName=\"Default\""));
             return dir;
         }
@@ -164,7 +164,7 @@ namespace Talraria3.Tests
         [Fact]
         public void ServiceSwitchRunsTheServiceClassOnTheHandset()
         {
-            string log = Path.Combine(Root, "004_Talraria3", "bin", "Debug", "net48", "Talraria3.log.txt");
+            string log = Path.Combine(Root, "Talraria3", "bin", "Debug", "net48", "Talraria3.log.txt");
             File.Delete(log);
             string output = RunTalraria3("await\nsleep 1\nquit\n", NewFolder(), null, "-S");
             Assert.Contains("received ask characteristics", output);
@@ -181,7 +181,7 @@ namespace Talraria3.Tests
             File.WriteAllText(Path.Combine(data, "DefaultProfileList.aml2"), "<TalraRiaProfiles />");
             File.WriteAllText(Path.Combine(data, "language", "fr", "Talraria3.fr.resx"), "");
             ProcessStartInfo info = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/installutil.exe Talraria3SetupUpdateAppDataStuct.dll");
-            info.WorkingDirectory = Path.Combine(Root, "006_Talraria3SetupUpdateAppDataStuct", "bin", "Debug", "net48");
+            info.WorkingDirectory = Path.Combine(Root, "Talraria3SetupUpdateAppDataStucture", "bin", "Debug", "net48");
             info.UseShellExecute = false;
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = dir;
             Process.Start(info).WaitForExit();

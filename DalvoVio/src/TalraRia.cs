@@ -50,13 +50,13 @@ namespace DalvoVio
 
             // The field carries Length + 4 as the low 16 bits, high byte first. Length 3 gives 7,
             // written as 0x00 0x07, and the receiver then expects ETX at index 9.
-            byte[] bb = BitConverter.GetBytes(talraRiaTrame.Length + 4);
+            byte[] lengthBytes = BitConverter.GetBytes(talraRiaTrame.Length + 4);
             // GetBytes follows host byte order; reversing on a little-endian host puts the high
             // byte first, so the last two bytes are the low 16 bits in big-endian order on either
             // kind of host.
-            if (BitConverter.IsLittleEndian) Array.Reverse(bb);
-            data[2] = bb[bb.Length - 2];
-            data[3] = bb[bb.Length - 1];
+            if (BitConverter.IsLittleEndian) Array.Reverse(lengthBytes);
+            data[2] = lengthBytes[lengthBytes.Length - 2];
+            data[3] = lengthBytes[lengthBytes.Length - 1];
             data[4] = talraRiaTrame.Key;
             data[5] = talraRiaTrame.SubKey;
             int i = 0;

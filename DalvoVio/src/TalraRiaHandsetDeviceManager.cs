@@ -35,12 +35,12 @@ namespace DalvoVio {
                     return;
                 }
 
-                TalraRiaTrame etTrame = TalraRiaTrame.createAskCharacteristicsTrame();
+                TalraRiaTrame trame = TalraRiaTrame.createAskCharacteristicsTrame();
                 // The device's report is cast to TalraRiaOutputReport, so the device must create
                 // reports of that type.
-                TalraRiaOutputReport etReport = (TalraRiaOutputReport)talraRiaHandsetDevice.CreateOutputReport();
-                etReport.Trame = etTrame;
-                talraRiaHandsetDevice.SendReport(etReport);
+                TalraRiaOutputReport report = (TalraRiaOutputReport)talraRiaHandsetDevice.CreateOutputReport();
+                report.Trame = trame;
+                talraRiaHandsetDevice.SendReport(report);
             }
             finally {
                 if (gotLock) {
@@ -420,8 +420,8 @@ namespace DalvoVio {
         /// </summary>
         /// <param name="usbKeyMessage">The USB report</param>
         public void sendUSBKey(byte[] usbKeyMessage) {
-            TalraRiaTrame etTrame = TalraRiaTrame.createHIDKeyTrame(usbKeyMessage);
-            sendTrame(etTrame);
+            TalraRiaTrame trame = TalraRiaTrame.createHIDKeyTrame(usbKeyMessage);
+            sendTrame(trame);
         }
 
         /// <summary>
@@ -434,10 +434,10 @@ namespace DalvoVio {
                 // The lock keeps a removal from clearing the device between the check and the
                 // send; the report is built with whatever device is held, possibly none.
                 Monitor.Enter(lockTalraRiaHandsetDevice, ref gotLock);
-                TalraRiaOutputReport etReport = new TalraRiaOutputReport(talraRiaHandsetDevice);
-                etReport.Trame = trame;
+                TalraRiaOutputReport report = new TalraRiaOutputReport(talraRiaHandsetDevice);
+                report.Trame = trame;
                 if (talraRiaHandsetDevice != null) {
-                    talraRiaHandsetDevice.SendReport(etReport);
+                    talraRiaHandsetDevice.SendReport(report);
                 }
             }
             finally {

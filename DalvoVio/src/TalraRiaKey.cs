@@ -80,13 +80,13 @@ namespace DalvoVio {
         /// A random TalraRiaKeyPress for test
         /// </summary>
         public static TalraRiaKeyPress getRandomValue(int nbValue) {
-            TalraRiaKeyPress ETkeyPress = TalraRiaKey.NO_KEY;
+            TalraRiaKeyPress keyPress = TalraRiaKey.NO_KEY;
             for (int i = 0; i < nbValue; i++) {
                 // The modulo keeps each random value below 0x10000000, so R_ACLOCK and LONG_PRESS
                 // are never set; bits with no named key can be.
-                ETkeyPress = ETkeyPress | (UInt32)(radom.Next() % 0x10000000);
+                keyPress = keyPress | (UInt32)(radom.Next() % 0x10000000);
             }
-            return ETkeyPress;
+            return keyPress;
         }
 
         public static Random radom = new Random();
@@ -134,8 +134,8 @@ namespace DalvoVio {
         /// <summary>
         /// For force a implicit casting for a TalraRiaKeyPress to uint. 
         /// </summary>
-        public static implicit operator UInt32(TalraRiaKeyPress et) {
-            return et.talraRiakey;
+        public static implicit operator UInt32(TalraRiaKeyPress keyPress) {
+            return keyPress.talraRiakey;
         }
 
         /// <summary>
@@ -150,8 +150,8 @@ namespace DalvoVio {
         /// <summary>
         /// For force a implicit casting for a TalraRiaKeyPress to String
         /// </summary>
-        public static implicit operator String(TalraRiaKeyPress et) {
-            return et.ToString();
+        public static implicit operator String(TalraRiaKeyPress keyPress) {
+            return keyPress.ToString();
         }
 
 
@@ -395,11 +395,11 @@ namespace DalvoVio {
     /// Used to  compare two TalraRiaKeyPress
     /// </summary>
     public class TalraRiaKeyPressEqualityComparer : IEqualityComparer<TalraRiaKeyPress> {
-        public bool Equals(TalraRiaKeyPress etkp1, TalraRiaKeyPress etkp2) {
-            return etkp1 == etkp2;
+        public bool Equals(TalraRiaKeyPress keyPress1, TalraRiaKeyPress keyPress2) {
+            return keyPress1 == keyPress2;
         }
-        public int GetHashCode(TalraRiaKeyPress etkp) {
-            return etkp.GetHashCode();
+        public int GetHashCode(TalraRiaKeyPress keyPress) {
+            return keyPress.GetHashCode();
         }
     }
 }

@@ -31,27 +31,27 @@ namespace DalvoVio.Hook
                 // Lock-free subscription: the combined delegate is published only if no other
                 // thread changed the field since it was read; otherwise the loop retries with the
                 // newer value, so concurrent adds are never lost.
-                DelegateCompleteTalraRiaKeySequence refreshListBoxDeviceFound = onTalraRiaKeyChangeHandlers;
-                DelegateCompleteTalraRiaKeySequence tmp;
+                DelegateCompleteTalraRiaKeySequence current = onTalraRiaKeyChangeHandlers;
+                DelegateCompleteTalraRiaKeySequence expected;
                 do
                 {
-                    tmp = refreshListBoxDeviceFound;
-                    DelegateCompleteTalraRiaKeySequence tmp2 = (DelegateCompleteTalraRiaKeySequence)Delegate.Combine(tmp, value);
-                    refreshListBoxDeviceFound = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onTalraRiaKeyChangeHandlers, tmp2, tmp);
-                } while (refreshListBoxDeviceFound != tmp);
+                    expected = current;
+                    DelegateCompleteTalraRiaKeySequence updated = (DelegateCompleteTalraRiaKeySequence)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onTalraRiaKeyChangeHandlers, updated, expected);
+                } while (current != expected);
             }
             remove
             {
                 // Same retry loop as add; removing a handler that is not subscribed leaves the
                 // list unchanged.
-                DelegateCompleteTalraRiaKeySequence refreshListBoxDeviceFound = onTalraRiaKeyChangeHandlers;
-                DelegateCompleteTalraRiaKeySequence tmp;
+                DelegateCompleteTalraRiaKeySequence current = onTalraRiaKeyChangeHandlers;
+                DelegateCompleteTalraRiaKeySequence expected;
                 do
                 {
-                    tmp = refreshListBoxDeviceFound;
-                    DelegateCompleteTalraRiaKeySequence tmp2 = (DelegateCompleteTalraRiaKeySequence)Delegate.Remove(tmp, value);
-                    refreshListBoxDeviceFound = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onTalraRiaKeyChangeHandlers, tmp2, tmp);
-                } while (refreshListBoxDeviceFound != tmp);
+                    expected = current;
+                    DelegateCompleteTalraRiaKeySequence updated = (DelegateCompleteTalraRiaKeySequence)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onTalraRiaKeyChangeHandlers, updated, expected);
+                } while (current != expected);
             }
         }
         private DelegateCompleteTalraRiaKeySequence onTalraRiaKeyChangeHandlers;
@@ -68,26 +68,26 @@ namespace DalvoVio.Hook
             {
                 // Same lock-free add as OnTalraRiaKeyChange, on the completed-sequence handler
                 // field.
-                DelegateCompleteTalraRiaKeySequence refreshListBoxDeviceFound = onCompleteTalraRiaKeyChangeHandlers;
-                DelegateCompleteTalraRiaKeySequence tmp;
+                DelegateCompleteTalraRiaKeySequence current = onCompleteTalraRiaKeyChangeHandlers;
+                DelegateCompleteTalraRiaKeySequence expected;
                 do
                 {
-                    tmp = refreshListBoxDeviceFound;
-                    DelegateCompleteTalraRiaKeySequence tmp2 = (DelegateCompleteTalraRiaKeySequence)Delegate.Combine(tmp, value);
-                    refreshListBoxDeviceFound = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onCompleteTalraRiaKeyChangeHandlers, tmp2, tmp);
-                } while (refreshListBoxDeviceFound != tmp);
+                    expected = current;
+                    DelegateCompleteTalraRiaKeySequence updated = (DelegateCompleteTalraRiaKeySequence)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onCompleteTalraRiaKeyChangeHandlers, updated, expected);
+                } while (current != expected);
             }
             remove
             {
                 // Same lock-free remove loop, on the completed-sequence handler field.
-                DelegateCompleteTalraRiaKeySequence refreshListBoxDeviceFound = onCompleteTalraRiaKeyChangeHandlers;
-                DelegateCompleteTalraRiaKeySequence tmp;
+                DelegateCompleteTalraRiaKeySequence current = onCompleteTalraRiaKeyChangeHandlers;
+                DelegateCompleteTalraRiaKeySequence expected;
                 do
                 {
-                    tmp = refreshListBoxDeviceFound;
-                    DelegateCompleteTalraRiaKeySequence tmp2 = (DelegateCompleteTalraRiaKeySequence)Delegate.Remove(tmp, value);
-                    refreshListBoxDeviceFound = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onCompleteTalraRiaKeyChangeHandlers, tmp2, tmp);
-                } while (refreshListBoxDeviceFound != tmp);
+                    expected = current;
+                    DelegateCompleteTalraRiaKeySequence updated = (DelegateCompleteTalraRiaKeySequence)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<DelegateCompleteTalraRiaKeySequence>(ref onCompleteTalraRiaKeyChangeHandlers, updated, expected);
+                } while (current != expected);
             }
         }
         private DelegateCompleteTalraRiaKeySequence onCompleteTalraRiaKeyChangeHandlers;

@@ -404,10 +404,10 @@ namespace Talraria3
                 // which still holds focus.
                 Form form = new Form();
                 form.TopMost = true;
-                TalraRiaActionList TalraRiaActionList = profile[allTalraRiaKeyPress];
+                TalraRiaActionList actionList = profile[allTalraRiaKeyPress];
                 string message = string.Format(BaseForm.TranslateString(this, "replaceActionQuickAssignment")
                     , allTalraRiaKeyPress.ToString()
-                    , TalraRiaActionList.Name
+                    , actionList.Name
                     );
                 if (DialogResult.No == MessageBox.Show(form, message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
                 {
@@ -512,17 +512,17 @@ namespace Talraria3
         /// </summary>
         private TalraRiaActionList getActionListFromBoxItem(object Item, TalraRiaProfile parentProfile)
         {
-            DisplayActionList eTxnewDisplayActionList = Item as DisplayActionList;
+            DisplayActionList displayActionList = Item as DisplayActionList;
 
-            if (!parentProfile.ContainsKey(eTxnewDisplayActionList.ValueMember))
+            if (!parentProfile.ContainsKey(displayActionList.ValueMember))
             {
                 return null; ;
             }
 
-            TalraRiaActionList eTxActionList = parentProfile[eTxnewDisplayActionList.ValueMember];
+            TalraRiaActionList actionList = parentProfile[displayActionList.ValueMember];
             
 
-            return (eTxActionList);
+            return (actionList);
         }
 
 
@@ -833,23 +833,23 @@ namespace Talraria3
                 return;
 
 
-            FrmTalraRiaActionList eTxAction = new FrmTalraRiaActionList();
+            FrmTalraRiaActionList frmTalraRiaActionList = new FrmTalraRiaActionList();
             while (!createSucessfull)
             {
-                eTxAction.ShowDialog();
-                if (eTxAction.DialogResult == DialogResult.Cancel)
+                frmTalraRiaActionList.ShowDialog();
+                if (frmTalraRiaActionList.DialogResult == DialogResult.Cancel)
                     return;
 
 
                 XTalraRiaActionList xActionList = new XTalraRiaActionList(XAccessManager.GetUserProfilesXAccess());
-                if (profile.ContainsKey(eTxAction.talraRiaActionList.talraRiaKey))
+                if (profile.ContainsKey(frmTalraRiaActionList.talraRiaActionList.talraRiaKey))
                 {
-                    TalraRiaActionList eTxOldActionList = profile[eTxAction.talraRiaActionList.talraRiaKey];
+                    TalraRiaActionList oldActionList = profile[frmTalraRiaActionList.talraRiaActionList.talraRiaKey];
                     
                     string message = string.Format(BaseForm.TranslateString(this, "replaceAction"), 
-                                                   eTxAction.talraRiaActionList.talraRiaKey.ToString(), 
-                                                   eTxOldActionList.Name,
-                                                   eTxAction.talraRiaActionList.Name);
+                                                   frmTalraRiaActionList.talraRiaActionList.talraRiaKey.ToString(), 
+                                                   oldActionList.Name,
+                                                   frmTalraRiaActionList.talraRiaActionList.Name);
 
                     DialogResult result = MessageBox.Show(message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     if (DialogResult.No == result)
@@ -858,24 +858,24 @@ namespace Talraria3
                     }
                     else
                     {
-                        DisplayActionList oldDisplayActionList = eTxOldActionList.ToDisplayActionList();
+                        DisplayActionList oldDisplayActionList = oldActionList.ToDisplayActionList();
 
                         this.lstBoxAction.Items.Remove(oldDisplayActionList);
 
                         oldDisplayActionList = null;
 
-                        profile.Remove(eTxOldActionList.talraRiaKey);
-                        xActionList.Remove(profile, eTxOldActionList, true);
+                        profile.Remove(oldActionList.talraRiaKey);
+                        xActionList.Remove(profile, oldActionList, true);
 
 
-                        eTxOldActionList = null;
+                        oldActionList = null;
                     }
 
                 }
 
 
-                profile.Add(eTxAction.talraRiaActionList.talraRiaKey, new TalraRiaActionList(eTxAction.talraRiaActionList));
-                xActionList.Add(profile, eTxAction.talraRiaActionList, true);
+                profile.Add(frmTalraRiaActionList.talraRiaActionList.talraRiaKey, new TalraRiaActionList(frmTalraRiaActionList.talraRiaActionList));
+                xActionList.Add(profile, frmTalraRiaActionList.talraRiaActionList, true);
 
 
                 // Display the good action
@@ -1090,7 +1090,7 @@ namespace Talraria3
             TalraRiaActionList oldActionList = getActionListFromBoxItem(this.lstBoxAction.SelectedItem, profile);
 
 
-            FrmTalraRiaActionList eTxAction = new FrmTalraRiaActionList(TalraRiaActionList.makeNewFromModel(oldActionList), profile);
+            FrmTalraRiaActionList frmTalraRiaActionList = new FrmTalraRiaActionList(TalraRiaActionList.makeNewFromModel(oldActionList), profile);
 
             TalraRiaKeyPress currentKeyPress = new TalraRiaKeyPress(oldActionList.talraRiaKey);
 
@@ -1098,10 +1098,10 @@ namespace Talraria3
 
             while (!modifiySucessfull)
             {
-                eTxAction.ShowDialog();
-                TalraRiaActionList newActionList = eTxAction.talraRiaActionList;
+                frmTalraRiaActionList.ShowDialog();
+                TalraRiaActionList newActionList = frmTalraRiaActionList.talraRiaActionList;
 
-                if (eTxAction.DialogResult == DialogResult.Cancel)
+                if (frmTalraRiaActionList.DialogResult == DialogResult.Cancel)
                 {
                     return;
                 }
@@ -1117,7 +1117,7 @@ namespace Talraria3
                         TalraRiaActionList res = profile[newActionList.talraRiaKey];
 
                         string message = string.Format(BaseForm.TranslateString(this, "replaceAction"),
-                                                       eTxAction.talraRiaActionList.talraRiaKey.ToString(),
+                                                       frmTalraRiaActionList.talraRiaActionList.talraRiaKey.ToString(),
                                                        res,
                                                        newActionList);
 
@@ -1134,14 +1134,14 @@ namespace Talraria3
 
                     if (profile.ContainsKey(newActionList.talraRiaKey))
                     {
-                        TalraRiaActionList oldKeyActionList_01 = profile[newActionList.talraRiaKey];
+                        TalraRiaActionList replacedActionList = profile[newActionList.talraRiaKey];
 
 
-                        profile.Remove(oldKeyActionList_01.talraRiaKey);
-                        xActionList.Remove(profile, oldKeyActionList_01, false);
+                        profile.Remove(replacedActionList.talraRiaKey);
+                        xActionList.Remove(profile, replacedActionList, false);
 
 
-                        oldKeyActionList_01 = null;
+                        replacedActionList = null;
                     }
 
 
@@ -1149,14 +1149,14 @@ namespace Talraria3
 
                 // The old entry is looked up by the original key, because newActionList may carry
                 // a different one.
-                TalraRiaActionList oldKeyActionList_02 = profile[currentKeyPress];
+                TalraRiaActionList currentKeyActionList = profile[currentKeyPress];
 
 
-                profile.Remove(oldKeyActionList_02.talraRiaKey);
-                xActionList.Remove(profile, oldKeyActionList_02, false);
+                profile.Remove(currentKeyActionList.talraRiaKey);
+                xActionList.Remove(profile, currentKeyActionList, false);
 
 
-                oldKeyActionList_02 = null;
+                currentKeyActionList = null;
 
                 // Replacing
                 profile.Add(newActionList.talraRiaKey, new TalraRiaActionList(newActionList));
@@ -1302,23 +1302,23 @@ namespace Talraria3
             TalraRiaActionList modelActionList = this.getActionListFromBoxItem(this.lstBoxAction.SelectedItem, profile);
 
 
-            FrmTalraRiaActionList eTxAction = new FrmTalraRiaActionList(TalraRiaActionList.makeNewFromModel(modelActionList), profile);
+            FrmTalraRiaActionList frmTalraRiaActionList = new FrmTalraRiaActionList(TalraRiaActionList.makeNewFromModel(modelActionList), profile);
             while (!createSucessfull)
             {
-                eTxAction.ShowDialog();
-                if (eTxAction.DialogResult == DialogResult.Cancel)
+                frmTalraRiaActionList.ShowDialog();
+                if (frmTalraRiaActionList.DialogResult == DialogResult.Cancel)
                     return;
 
                 XTalraRiaActionList xActionList = new XTalraRiaActionList(XAccessManager.GetUserProfilesXAccess());
-                if (profile.ContainsKey(eTxAction.talraRiaActionList.talraRiaKey))
+                if (profile.ContainsKey(frmTalraRiaActionList.talraRiaActionList.talraRiaKey))
                 {
-                    TalraRiaActionList eTxOldActionList = profile[eTxAction.talraRiaActionList.talraRiaKey];
+                    TalraRiaActionList oldActionList = profile[frmTalraRiaActionList.talraRiaActionList.talraRiaKey];
 
 
                     string message = string.Format(BaseForm.TranslateString(this, "replaceAction"), 
-                                                   eTxAction.talraRiaActionList.talraRiaKey.ToString(), 
-                                                   eTxOldActionList.ToString(), 
-                                                   eTxAction.talraRiaActionList.ToString());
+                                                   frmTalraRiaActionList.talraRiaActionList.talraRiaKey.ToString(), 
+                                                   oldActionList.ToString(), 
+                                                   frmTalraRiaActionList.talraRiaActionList.ToString());
 
                     DialogResult result = MessageBox.Show(message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     if (DialogResult.No == result)
@@ -1327,21 +1327,21 @@ namespace Talraria3
                     }
                     else
                     {
-                        DisplayActionList oldDisplayActionList = eTxOldActionList.ToDisplayActionList();
+                        DisplayActionList oldDisplayActionList = oldActionList.ToDisplayActionList();
 
                         this.lstBoxAction.Items.Remove(oldDisplayActionList);
 
                         oldDisplayActionList = null;
 
-                        profile.Remove(eTxOldActionList.talraRiaKey);
-                        xActionList.Remove(profile, eTxOldActionList, true);
+                        profile.Remove(oldActionList.talraRiaKey);
+                        xActionList.Remove(profile, oldActionList, true);
 
-                        eTxOldActionList = null;
+                        oldActionList = null;
                     }
                 }
 
-                profile.Add(eTxAction.talraRiaActionList.talraRiaKey, new TalraRiaActionList(eTxAction.talraRiaActionList));
-                xActionList.Add(profile, eTxAction.talraRiaActionList, true);
+                profile.Add(frmTalraRiaActionList.talraRiaActionList.talraRiaKey, new TalraRiaActionList(frmTalraRiaActionList.talraRiaActionList));
+                xActionList.Add(profile, frmTalraRiaActionList.talraRiaActionList, true);
 
                 // Affichage de la nouvel action 
                 this.comboProfile_SelectedIndexChanged(sender, e);
@@ -1451,23 +1451,23 @@ namespace Talraria3
             modelActionList.Add(new TalraRiaKeyBoardAction(string.Empty));
 
 
-            FrmTalraRiaActionList eTxAction = new FrmTalraRiaActionList(modelActionList, profile);
+            FrmTalraRiaActionList frmTalraRiaActionList = new FrmTalraRiaActionList(modelActionList, profile);
             while (!createSucessfull)
             {
-                eTxAction.ShowDialog();
-                if (eTxAction.DialogResult == DialogResult.Cancel)
+                frmTalraRiaActionList.ShowDialog();
+                if (frmTalraRiaActionList.DialogResult == DialogResult.Cancel)
                     return;
 
                 XTalraRiaActionList xActionList = new XTalraRiaActionList(XAccessManager.GetUserProfilesXAccess());
-                if (profile.ContainsKey(eTxAction.talraRiaActionList.talraRiaKey))
+                if (profile.ContainsKey(frmTalraRiaActionList.talraRiaActionList.talraRiaKey))
                 {
-                    TalraRiaActionList eTxOldActionList = profile[eTxAction.talraRiaActionList.talraRiaKey];
+                    TalraRiaActionList oldActionList = profile[frmTalraRiaActionList.talraRiaActionList.talraRiaKey];
 
 
                     string message = string.Format(BaseForm.TranslateString(this, "replaceAction"),
-                                                   eTxAction.talraRiaActionList.talraRiaKey.ToString(),
-                                                   eTxOldActionList.Name,
-                                                   eTxAction.talraRiaActionList.Name);
+                                                   frmTalraRiaActionList.talraRiaActionList.talraRiaKey.ToString(),
+                                                   oldActionList.Name,
+                                                   frmTalraRiaActionList.talraRiaActionList.Name);
 
                     DialogResult result = MessageBox.Show(message, Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     if (DialogResult.No == result)
@@ -1476,21 +1476,21 @@ namespace Talraria3
                     }
                     else
                     {
-                        DisplayActionList oldDisplayActionList = eTxOldActionList.ToDisplayActionList();
+                        DisplayActionList oldDisplayActionList = oldActionList.ToDisplayActionList();
 
                         this.lstBoxAction.Items.Remove(oldDisplayActionList);
 
                         oldDisplayActionList = null;
 
-                        profile.Remove(eTxOldActionList.talraRiaKey);
-                        xActionList.Remove(profile, eTxOldActionList, true);
+                        profile.Remove(oldActionList.talraRiaKey);
+                        xActionList.Remove(profile, oldActionList, true);
 
-                        eTxOldActionList = null;
+                        oldActionList = null;
                     }
                 }
 
-                profile.Add(eTxAction.talraRiaActionList.talraRiaKey, new TalraRiaActionList(eTxAction.talraRiaActionList));
-                xActionList.Add(profile, eTxAction.talraRiaActionList, true);
+                profile.Add(frmTalraRiaActionList.talraRiaActionList.talraRiaKey, new TalraRiaActionList(frmTalraRiaActionList.talraRiaActionList));
+                xActionList.Add(profile, frmTalraRiaActionList.talraRiaActionList, true);
 
                 // Affichage de la nouvel action 
                 this.comboProfile_SelectedIndexChanged(sender, e);

@@ -75,9 +75,9 @@ namespace Talraria3.XMLSaver
                 XmlElement talraRiaKeysDuring = m_XAccess.CreateElement(xmlKeyBoardAction_PressKeysDuring);
                 // PressKeysDuring is written before any Keys child, because the readers take the
                 // first child of each KeysSequence as PressKeysDuring.
-                XmlText texsyTouchKeysDuring = m_XAccess.CreateTextNode(keysSequence.PressKeysDuring.ToString());
+                XmlText keysDuringText = m_XAccess.CreateTextNode(keysSequence.PressKeysDuring.ToString());
 
-                talraRiaKeysDuring.AppendChild(texsyTouchKeysDuring);
+                talraRiaKeysDuring.AppendChild(keysDuringText);
                 KeysSequenceElement.AppendChild(talraRiaKeysDuring);
 
                 foreach (Keys key in keysSequence.lstKeys)
@@ -85,9 +85,9 @@ namespace Talraria3.XMLSaver
                     XmlElement talraRiakey = m_XAccess.CreateElement(xmlKeyBoardAction_Keys);
                     // KeysConverter gives a text form such as "Ctrl+A" that ConvertFromString in
                     // the readers turns back into the same Keys value.
-                    XmlText texsyTouchKey = m_XAccess.CreateTextNode(kc.ConvertToString(key));
+                    XmlText keyText = m_XAccess.CreateTextNode(kc.ConvertToString(key));
 
-                    talraRiakey.AppendChild(texsyTouchKey);
+                    talraRiakey.AppendChild(keyText);
                     KeysSequenceElement.AppendChild(talraRiakey);
                 }
 
@@ -97,16 +97,16 @@ namespace Talraria3.XMLSaver
             ActionElement.AppendChild(lstEvent);
 
             // sequenceTime is written after lstEvent; the readers here never read it back.
-            XmlElement talraRiaKeysDur = m_XAccess.CreateElement("sequenceTime");
-            XmlText texsyTouchKeysDur = m_XAccess.CreateTextNode(talraRiaKeyBoardAction.sequenceTime.ToString());
-            talraRiaKeysDur.AppendChild(texsyTouchKeysDur);
-            ActionElement.AppendChild(talraRiaKeysDur);
+            XmlElement sequenceTime = m_XAccess.CreateElement("sequenceTime");
+            XmlText sequenceTimeText = m_XAccess.CreateTextNode(talraRiaKeyBoardAction.sequenceTime.ToString());
+            sequenceTime.AppendChild(sequenceTimeText);
+            ActionElement.AppendChild(sequenceTime);
 
             return ActionElement;
         }
 
         // -------------------
-        internal TalraRiaKeyBoardAction readKeyBoardAction(XmlNode xActionNode, TalraRiaKeyBoardAction newEyTouchKeyBoardAction)
+        internal TalraRiaKeyBoardAction readKeyBoardAction(XmlNode xActionNode, TalraRiaKeyBoardAction newTalraRiaKeyBoardAction)
         {
             // on definir le noeud xKeyBoardActionNode_lstEvent
 
@@ -121,8 +121,8 @@ namespace Talraria3.XMLSaver
 
                 // A malformed lstEvent makes the whole action null, so callers must check for
                 // null.
-                newEyTouchKeyBoardAction = null;
-                return newEyTouchKeyBoardAction;
+                newTalraRiaKeyBoardAction = null;
+                return newTalraRiaKeyBoardAction;
             }
 
             if (xKeyBoardActionNode_lstEvent.Name != xmlKeyBoardAction_lstEvent)
@@ -131,15 +131,15 @@ namespace Talraria3.XMLSaver
                 "Error XTalraRiaKeyBoardAction.readKeyBoardAction : xKeyBoardActionNode_lstEvent.Name => {0}"
                                       , xKeyBoardActionNode_lstEvent.Name);
 
-                newEyTouchKeyBoardAction = null;
-                return newEyTouchKeyBoardAction;
+                newTalraRiaKeyBoardAction = null;
+                return newTalraRiaKeyBoardAction;
             }
 
             // An empty lstEvent returns the action unchanged with no key sequences.
             if (xKeyBoardActionNode_lstEvent.HasChildNodes == false)
             {
                 // nous navon pas de KeySequence dans notre action
-                return newEyTouchKeyBoardAction;
+                return newTalraRiaKeyBoardAction;
             }
 
 
@@ -265,11 +265,11 @@ namespace Talraria3.XMLSaver
                 // list.
                 KeysSequence tmpKeysSequence = new KeysSequence(lstKeys);
                 tmpKeysSequence.PressKeysDuring = pressKeysDuring;
-                newEyTouchKeyBoardAction.lstEvent.Add(tmpKeysSequence);
+                newTalraRiaKeyBoardAction.lstEvent.Add(tmpKeysSequence);
             } // end for (KeyList
 
             // retour de la reuissite de l'operation
-            return newEyTouchKeyBoardAction;
+            return newTalraRiaKeyBoardAction;
         }
 
         // -------------------

@@ -27,18 +27,18 @@ namespace Talraria3.XMLSaver
 		/// Returns false without changing anything if the action already exists. Pass false for
 		/// SaeveAfterAction to save once after a batch of adds.
 		/// </summary>
-		public bool Add(TalraRiaProfile talraRiaProfile, TalraRiaMouseAction talraRiaKeyBoardAction, bool SaeveAfterAction = true )
+		public bool Add(TalraRiaProfile talraRiaProfile, TalraRiaMouseAction talraRiaMouseAction, bool SaeveAfterAction = true )
 		{
-			if (IsActionExist(talraRiaProfile, talraRiaKeyBoardAction))
+			if (IsActionExist(talraRiaProfile, talraRiaMouseAction))
 			{
 				Console.WriteLine("Error XTalraRiaMouseAction.Add : Action ever exist (ProcessName => {0}, KeyPress => {1}, IsLongPress => {2}",
 				                  talraRiaProfile.ProcessName,
-				                  talraRiaKeyBoardAction.talraRiaKey,
-				                  talraRiaKeyBoardAction.talraRiaKey.IsLongPress);
+				                  talraRiaMouseAction.talraRiaKey,
+				                  talraRiaMouseAction.talraRiaKey.IsLongPress);
 			    return false;
 			}
 
-			XmlElement xMouseAction    = makeMouseAction(talraRiaKeyBoardAction);
+			XmlElement xMouseAction    = makeMouseAction(talraRiaMouseAction);
 			
 			XmlNode xActionsNode = XTalraRiaProfile.GetXmlNode(m_XAccess, talraRiaProfile);
 			
@@ -58,7 +58,7 @@ namespace Talraria3.XMLSaver
 		/// </summary>
 		internal XmlElement makeMouseAction(TalraRiaMouseAction talraRiaMouseAction)
 		{
-		    XmlElement xActionA      = makeActionElement(talraRiaMouseAction);
+		    XmlElement xTalraRiaMouseAction      = makeActionElement(talraRiaMouseAction);
 
             XmlElement xMouseAction_Point    =   m_XAccess.CreateElement(xmlMouseAction_Point);
 
@@ -74,16 +74,16 @@ namespace Talraria3.XMLSaver
 
             xMouseAction_Point.AppendChild(xY);
             
-			xActionA.AppendChild(xMouseAction_Point);
+			xTalraRiaMouseAction.AppendChild(xMouseAction_Point);
 
 			XmlElement xMouseButtons    =   m_XAccess.CreateElement(xmlMouseAction_MouseButton);
 			// Combined flags are written as "Left, Right", a form that Enum.Parse in
 			// readMouseAction accepts.
 			XmlText    xMouseButtonsText          = m_XAccess.CreateTextNode(talraRiaMouseAction.MouseButton.ToString());
 			xMouseButtons.AppendChild(xMouseButtonsText);			
-			xActionA.AppendChild(xMouseButtons);
+			xTalraRiaMouseAction.AppendChild(xMouseButtons);
 
-			return xActionA;
+			return xTalraRiaMouseAction;
 		}
 
 		/// <summary>
@@ -135,14 +135,14 @@ namespace Talraria3.XMLSaver
 							}
 							else
 							{
-								String stringTreatmentKeyPress = xX.InnerText;
+								String stringX = xX.InnerText;
 								
 								int intX = 0;
 								try
 								{
 									// A negative value is rejected by throwing, so it goes through
 									// the same catch as a parse failure.
-									intX = int.Parse(stringTreatmentKeyPress);
+									intX = int.Parse(stringX);
 									if (intX < 0)
 									{
 										throw new Exception();

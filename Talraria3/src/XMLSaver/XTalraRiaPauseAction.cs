@@ -68,28 +68,28 @@ namespace Talraria3.XMLSaver
         /// Expects the Timeout element directly after xActionNode; any other node, a missing node
         /// or a non-element makes it return null.
         /// </summary>
-        internal TalraRiaPauseAction readPauseAction(XmlNode xActionNode, TalraRiaPauseAction newEyTouchPauseAction)
+        internal TalraRiaPauseAction readPauseAction(XmlNode xActionNode, TalraRiaPauseAction newTalraRiaPauseAction)
         {
             XmlNode xPauseAcctionNode_Timeout = xActionNode.NextSibling;
             if (xPauseAcctionNode_Timeout == null)
             {
                 Console.WriteLine("Error XTalraRiaLoadFileAction.readPauseAction : xPauseAcctionNode_Timeout => null");
-                newEyTouchPauseAction = null;
-                return newEyTouchPauseAction;
+                newTalraRiaPauseAction = null;
+                return newTalraRiaPauseAction;
             }
 
             if (xPauseAcctionNode_Timeout.NodeType != XmlNodeType.Element)
             {
                 Console.WriteLine("Error XTalraRiaLoadFileAction.readPauseAction : xPauseAcctionNode_Timeout.NodeType => {0}", xPauseAcctionNode_Timeout.NodeType);
-                newEyTouchPauseAction = null;
-                return newEyTouchPauseAction;
+                newTalraRiaPauseAction = null;
+                return newTalraRiaPauseAction;
             }
 
             if (xPauseAcctionNode_Timeout.Name != xmlPauseAction_Timeout)
             {
                 Console.WriteLine("Error XTalraRiaLoadFileAction.readPauseAction : xPauseAcctionNode_Timeout.Name => {0}", xPauseAcctionNode_Timeout.Name);
-                newEyTouchPauseAction = null;
-                return newEyTouchPauseAction;
+                newTalraRiaPauseAction = null;
+                return newTalraRiaPauseAction;
             }
 
             // An empty value only warns here; long.Parse then throws and the step is rejected
@@ -109,15 +109,15 @@ namespace Talraria3.XMLSaver
             catch (Exception)
             {
                 Console.WriteLine("Error XTalraRiaPauseAction.readPauseAction : doubleTimeout => {0}", longTimeout);
-                newEyTouchPauseAction = null;
-                return newEyTouchPauseAction;
+                newTalraRiaPauseAction = null;
+                return newTalraRiaPauseAction;
             }
 
             // Fills the passed instance in place, so callers holding it see the timeout without
             // using the return value.
-            newEyTouchPauseAction.Timeout = TimeSpan.FromTicks(longTimeout);
+            newTalraRiaPauseAction.Timeout = TimeSpan.FromTicks(longTimeout);
 
-            return newEyTouchPauseAction;
+            return newTalraRiaPauseAction;
         }
 
         internal TalraRiaActionList readAndConvertPauseAction(XmlNode xActionNode, TalraRiaActionList newTalraRiaActionList)

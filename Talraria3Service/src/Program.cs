@@ -7,8 +7,8 @@ namespace Talraria3Service
         static void Main()
         {
             // The single service hosted by this process.
-            ServiceBase[] Service1 = new ServiceBase[] { new Talraria3() };
-            ServiceBase.Run(Service1);
+            ServiceBase[] ServicesToRun = new ServiceBase[] { new Talraria3() };
+            ServiceBase.Run(ServicesToRun);
         }
     }
 }

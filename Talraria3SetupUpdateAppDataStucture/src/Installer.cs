@@ -61,10 +61,10 @@ namespace Talraria3SetupUpdateAppDataStucture
 			deleteFile( appDataRoot, "DefaultProfileList.aml2" );
 
 			// remove Language for direcctory
-			string dictionaryDLLFullPath = Path.Combine( Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData ), "Elmevia", "Talraria3", "data", "language" );
+			string languageFullPath = Path.Combine( Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData ), "Elmevia", "Talraria3", "data", "language" );
 			// This runs after the profile file has moved out and before the data folder check, so
 			// the data folder can end up empty.
-			removeTree( dictionaryDLLFullPath );
+			removeTree( languageFullPath );
 
 			// if directory "appDataRoot" is empty remove it
 			removeDirectory( appDataRoot );

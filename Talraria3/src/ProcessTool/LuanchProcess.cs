@@ -25,13 +25,13 @@ namespace Talraria3.ProcessTool
                 return false;
             }
 
-            ProcessStartInfo psinfoNotepad = new ProcessStartInfo(p_pathProcess);
+            ProcessStartInfo psinfo = new ProcessStartInfo(p_pathProcess);
 
-            psinfoNotepad.WindowStyle = ProcessWindowStyle.Maximized;
+            psinfo.WindowStyle = ProcessWindowStyle.Maximized;
 
             try
             {
-                Process.Start(psinfoNotepad);
+                Process.Start(psinfo);
             }
             catch (Exception ex)
             {

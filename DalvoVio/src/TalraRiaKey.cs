@@ -3,31 +3,31 @@ using System.Collections.Generic;
 
 namespace DalvoVio {
     public class TalraRiaKey {
-        public static UInt32 NO_KEY = (UInt32)0;
+        public static UInt32 NO_KEY = 0;
 
         //top key
-        public static UInt32 A1 = (UInt32)0x00000001;
-        public static UInt32 A2 = (UInt32)0x00000002;
-        public static UInt32 A3 = (UInt32)0x00000004;
-        public static UInt32 B1 = (UInt32)0x00000008;
-        public static UInt32 B2 = (UInt32)0x00000010;
-        public static UInt32 B3 = (UInt32)0x00000020;
-        public static UInt32 C1 = (UInt32)0x00000040;
-        public static UInt32 C2 = (UInt32)0x00000080;
-        public static UInt32 C3 = (UInt32)0x00000100;
+        public static UInt32 A1 = 0x00000001;
+        public static UInt32 A2 = 0x00000002;
+        public static UInt32 A3 = 0x00000004;
+        public static UInt32 B1 = 0x00000008;
+        public static UInt32 B2 = 0x00000010;
+        public static UInt32 B3 = 0x00000020;
+        public static UInt32 C1 = 0x00000040;
+        public static UInt32 C2 = 0x00000080;
+        public static UInt32 C3 = 0x00000100;
         /*toucher*/
-        public static UInt32 R_CENTER1 = (UInt32)0x00020000;
-        public static UInt32 R_CENTER2 = (UInt32)0x00040000;
-        public static UInt32 R_RIGHT = (UInt32)0x00080000;
-        public static UInt32 R_LEFT = (UInt32)0x00100000;
-        public static UInt32 R_UP = (UInt32)0x00200000;
-        public static UInt32 R_DOWN = (UInt32)0x00400000;
-        public static UInt32 L_RIGHT = (UInt32)0x00800000;
-        public static UInt32 L_LEFT = (UInt32)0x01000000;
-        public static UInt32 M_RIGHT = (UInt32)0x02000000;
-        public static UInt32 M_LEFT = (UInt32)0x04000000;
-        public static UInt32 R_CLOCK = (UInt32)0x08000000;
-        public static UInt32 R_ACLOCK = (UInt32)0x10000000;
+        public static UInt32 R_CENTER1 = 0x00020000;
+        public static UInt32 R_CENTER2 = 0x00040000;
+        public static UInt32 R_RIGHT = 0x00080000;
+        public static UInt32 R_LEFT = 0x00100000;
+        public static UInt32 R_UP = 0x00200000;
+        public static UInt32 R_DOWN = 0x00400000;
+        public static UInt32 L_RIGHT = 0x00800000;
+        public static UInt32 L_LEFT = 0x01000000;
+        public static UInt32 M_RIGHT = 0x02000000;
+        public static UInt32 M_LEFT = 0x04000000;
+        public static UInt32 R_CLOCK = 0x08000000;
+        public static UInt32 R_ACLOCK = 0x10000000;
     }
 
     /// <summary>
@@ -44,7 +44,7 @@ namespace DalvoVio {
         /// LONG_PRESS sits above every key bit (the highest key is 0x10000000), so it can be ORed
         /// into a hash without hiding a key.
         /// </summary>
-        public static UInt32 LONG_PRESS = (UInt32)0x20000000;    //flag pour signifier il y a un appui long
+        public static UInt32 LONG_PRESS = 0x20000000;    //flag pour signifier il y a un appui long
         private uint talraRiakey; //the concatenation in binary mode of the pressed key
         public uint TalraRiakey {
             get { return talraRiakey; }
@@ -286,18 +286,14 @@ namespace DalvoVio {
             }
             // Only a frame whose Key is 'K' reaches here; any other frame leaves the value at
             // NO_KEY and the press count untouched.
-            this.talraRiakey = (UInt32)0;
-            // facteur is counted but never read; only unite sets the weight of each byte.
-            UInt32 facteur = 0x0000000;
+            this.talraRiakey = TalraRiaKey.NO_KEY;
             UInt32 unite = 1;
             for (Int32 i = trame.Message.Length - 1; i >= 0; i--) {
                 // Each byte of the frame message is weighted by its position from the end, so the
-                // last byte is the lowest byte: a message of 0x00 0x02 0x01 gives 0x0201, which is
-                // A1 plus C2... wait 0x0201 has bit 0x01 (A1) and bit 0x200, which has no named
-                // key.
+                // last byte is the lowest byte: a message of 0x00 0x02 0x01 gives 0x0201, which
+                // has bit 0x01 (A1) and bit 0x200, which has no named key.
                 this.talraRiakey = this.talraRiakey + trame.Message[i] * unite;
                 unite = unite * 0x100;
-                facteur++;
             }
         }
 

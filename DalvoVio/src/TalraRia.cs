@@ -506,7 +506,7 @@ namespace DalvoVio.CompleteSequence
                 {
                     // Returns before the middle-key handling and the counting, so a skipped report
                     // is not counted.
-                    if (((uint)keyToskip & talraRiaKeyPress.TalraRiakey) != 0)
+                    if ((keyToskip & talraRiaKeyPress.TalraRiakey) != 0)
                     {
                         return;   
                     }
@@ -537,7 +537,7 @@ namespace DalvoVio.CompleteSequence
                 // the rotor has been used since the last release.
                 if (!rotorUse) countPress++;
                 //Quick Assignement
-                if (countPress >= 20u)
+                if (countPress >= TalraRiaKeyPress.BeginQuickAssignmentPressAt)
                 {
 
                     

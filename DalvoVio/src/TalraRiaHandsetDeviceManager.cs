@@ -123,13 +123,12 @@ namespace DalvoVio {
         /// <summary>
         /// Private event trigged when changes jnvolve characteristic object
         /// </summary>
-        private void TalraRiaHandsetDeviceManager_OnCharacteristicsChanged(object sender, EventArgs talraRiaCharateristicsChangedEventArgs) {
+        private void TalraRiaHandsetDeviceManager_OnCharacteristicsChanged(object sender, TalraRiaCharateristicsChangedEventArgs talraRiaCharateristicsChangedEventArgs) {
 
-            TalraRiaCharateristicsChangedEventArgs TalraRiaCharateristicsChangedEventArgs = (TalraRiaCharateristicsChangedEventArgs)talraRiaCharateristicsChangedEventArgs;
             // The stored value is replaced by a copy of the event data, and listeners get that
             // copy, not the device's object.
             talraRiaCharacteristics = null;
-            talraRiaCharacteristics = new TalraRiaCharacteristics(TalraRiaCharateristicsChangedEventArgs.talraRiaCharacteristics);
+            talraRiaCharacteristics = new TalraRiaCharacteristics(talraRiaCharateristicsChangedEventArgs.talraRiaCharacteristics);
             if (OnCharacteristicsChanged != null) {
                 OnCharacteristicsChanged(this, new TalraRiaCharateristicsChangedEventArgs(talraRiaCharacteristics));
             }

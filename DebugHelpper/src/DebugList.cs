@@ -14,13 +14,10 @@ namespace DebugHelpper
                 return string.Empty;
             }
 
-            object element;
             foreach (var item in list)
             {
-                element = item;
-
                 // The separator goes before every element, so [A, B] gives " A B".
-                destinationString += elementSeparator + element.ToString();
+                destinationString += elementSeparator + item.ToString();
             }
             return destinationString;
         }

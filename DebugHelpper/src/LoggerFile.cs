@@ -36,8 +36,7 @@ namespace DebugHelpper
             }
             catch (System.Exception ex)
             {
-                string exstring = "->" + ex.Source + " : " + ex.Message + "<-";
-                System.Console.WriteLine(exstring);
+                System.Console.WriteLine("->" + ex.Source + " : " + ex.Message + "<-");
             }
 
         }
@@ -79,8 +78,7 @@ namespace DebugHelpper
             {
                 listElements += string.Format("0x{0:X}, ", buffer[i]);
             }
-            string message = string.Format("index {0}, count {1}, buffer {2}", index, count, listElements);
-            WriteLine(message);
+            WriteLine(string.Format("index {0}, count {1}, buffer {2}", index, count, listElements));
         }
 
         public static void NewLine( int repeated = 1) {

@@ -63,9 +63,7 @@ namespace NorsaFen
 			// and not under "BaseCulture", giving a second base instance.
 			if (!dicoGlobalisator.ContainsKey(cultureInfo.Name))
 			{
-				Globalizator l_Glob = new Globalizator(this.Path, applicationName, cultureInfo);
-				
-				dicoGlobalisator.Add(cultureInfo.Name, l_Glob);
+				dicoGlobalisator.Add(cultureInfo.Name, new Globalizator(this.Path, applicationName, cultureInfo));
 			}
 			return dicoGlobalisator[cultureInfo.Name];
 		}
@@ -78,9 +76,7 @@ namespace NorsaFen
 
 			if (!dicoGlobalisator.ContainsKey(BaseCulture))
 			{
-				Globalizator l_Glob = new Globalizator(this.Path, applicationName, System.Globalization.CultureInfo.InvariantCulture);
-				
-				dicoGlobalisator.Add(BaseCulture, l_Glob);
+				dicoGlobalisator.Add(BaseCulture, new Globalizator(this.Path, applicationName, System.Globalization.CultureInfo.InvariantCulture));
 			}
 			return dicoGlobalisator[BaseCulture];
 		}
@@ -161,7 +157,6 @@ namespace NorsaFen
 			{
 				l_RessourceReader.Close();
 			}
-			l_RessourceReader = null;
 		}
 		#endregion
 		#region get functions
@@ -182,15 +177,13 @@ namespace NorsaFen
 			{
 				return l_Result;
 			}
-			l_Result = this.GetStringFromBaseCulture(key);
-			return l_Result;
+			return this.GetStringFromBaseCulture(key);
 		}
 		#endregion
 		#region Getter use for message, impose a root
 		public String GetMessageString(String messageKey)
 		{
-			String l_MessageKey = PreFixMessage + messageKey;
-			return this.GetString(l_MessageKey);
+			return this.GetString(PreFixMessage + messageKey);
 		}
 		#endregion
 		#region Get String from MotherCountry or BaseCulture
@@ -206,11 +199,9 @@ namespace NorsaFen
 			{
 				return String.Empty;
 			}
-			String l_Key = this.m_CultureInfo.Parent.NativeName;
 			if (this.motherCountry == null)
 			{
-				GlobalisatorManager l_GlobalisatorManager = GlobalisatorManager.Instence;
-				this.motherCountry = l_GlobalisatorManager.GetGlobalisator(this.ApplicationName, this.m_CultureInfo.Parent);
+				this.motherCountry = GlobalisatorManager.Instence.GetGlobalisator(this.ApplicationName, this.m_CultureInfo.Parent);
 			}
 			
 			// The parent's GetString falls back to the base file itself, so a miss here has
@@ -225,11 +216,9 @@ namespace NorsaFen
 				return String.Empty;
 			}
 
-			String l_Key = this.m_CultureInfo.Parent.NativeName;
 			if (this.baseGlobalizator == null)
 			{
-				GlobalisatorManager l_GlobalisatorManager = GlobalisatorManager.Instence;
-				this.baseGlobalizator = l_GlobalisatorManager.GetGlobalisator(this.ApplicationName);
+				this.baseGlobalizator = GlobalisatorManager.Instence.GetGlobalisator(this.ApplicationName);
 			}
 			return this.baseGlobalizator.GetString(key);
 		}
@@ -261,21 +250,18 @@ namespace NorsaFen
 		{
 			get
 			{
-				GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-				return l_GlobManager.Path;
+				return GlobalisatorManager.Instence.Path;
 			}
 			set
 			{
-				GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-				l_GlobManager.Path = value;
+				GlobalisatorManager.Instence.Path = value;
 			}
 		}
 
 		public static string GetString(String applicationName, CultureInfo culturneinfo,
 		                               Form frm, String ressourceName)
 		{
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 
 			Console.WriteLine("Info : WinFormGlobalisator.GetString : {0}", frm.Name + "." + ressourceName + ".Text");
@@ -284,8 +270,7 @@ namespace NorsaFen
 		public static string GetString(String applicationName, CultureInfo culturneinfo,
 		                               Form frm, Control ctrl)
 		{
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 
 			Console.WriteLine("Info : WinFormGlobalisator.GetString : {0}", frm.Name + "." + ctrl.Name + ".Text");
@@ -294,8 +279,7 @@ namespace NorsaFen
 		public static string GetMessageString(String applicationName, CultureInfo culturneinfo,
 		                                      Form frm, String messageName)
 		{
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 
 			Console.WriteLine("Info : WinFormGlobalisator.GetString : {0}", frm.Name + "." + messageName);
@@ -313,8 +297,7 @@ namespace NorsaFen
 
 			if (globalizator == null)
 			{
-				GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-				globalizator = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+				globalizator = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 			}
 			String l_result;
 			foreach (TabPage tabPageCtrl in tabCtrl.TabPages)
@@ -339,8 +322,7 @@ namespace NorsaFen
 
 			if (globalizator == null)
 			{
-				GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-				globalizator = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+				globalizator = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 			}
 			// Every nested control is keyed by the form name, not its direct parent, so control
 			// names must be unique within a form.
@@ -376,8 +358,7 @@ namespace NorsaFen
 		public static Boolean TranslateForm(String applicationName, CultureInfo culturneinfo, Form frm)
 		{
 			Boolean result = true;
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 			String l_result = l_Glob.GetString(frm.Name + ".Text");
 			if (l_result != String.Empty)
@@ -402,8 +383,7 @@ namespace NorsaFen
 			Boolean result = true;
 			if (globalizator == null)
 			{
-				GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-				globalizator = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+				globalizator = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 			}
 			String l_result = globalizator.GetString(frm.Name + "." + menu.Name + ".Text");
 			if (l_result != String.Empty)
@@ -440,13 +420,11 @@ namespace NorsaFen
 		{
 			get
 			{
-				GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-				return l_GlobManager.Path;
+				return GlobalisatorManager.Instence.Path;
 			}
 			set
 			{
-				GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-				l_GlobManager.Path = value;
+				GlobalisatorManager.Instence.Path = value;
 			}
 		}
 
@@ -457,8 +435,7 @@ namespace NorsaFen
 		public static string GetString(String applicationName, CultureInfo culturneinfo,
 		                               Object objt, String function, String localVariable)
 		{
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 			String l_Key = "Object." + objt.GetType().ToString() + "."  + function;
 			if (localVariable != String.Empty)
@@ -479,8 +456,7 @@ namespace NorsaFen
 
 		public static string GetString(String toTranslate, String applicationName, CultureInfo culturneinfo)
 		{
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 
 			Console.WriteLine("Info : TextGlobalizator.GetString : {0}", toTranslate);
@@ -488,8 +464,7 @@ namespace NorsaFen
 		}
 		public static string GetMessageString(String toTranslate, String applicationName, CultureInfo culturneinfo)
 		{
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 
 			Console.WriteLine("Info : TextGlobalizator.GetString : {0}", "Message." + toTranslate);
@@ -497,8 +472,7 @@ namespace NorsaFen
 		}
 		public static string GetGlobalMessageString(String toTranslate, String applicationName, CultureInfo culturneinfo)
 		{
-			GlobalisatorManager l_GlobManager = GlobalisatorManager.Instence;
-			Globalizator l_Glob = l_GlobManager.GetGlobalisator(applicationName, culturneinfo);
+			Globalizator l_Glob = GlobalisatorManager.Instence.GetGlobalisator(applicationName, culturneinfo);
 
 
 			Console.WriteLine("Info : TextGlobalizator.GetString : {0}", "Message.Global." + toTranslate);

@@ -119,9 +119,7 @@ namespace Talraria3
             TalraRiaCharateristicsChangedEventArgs myTalraRiaCharateristicsChangedEventArgs = eventArgs as TalraRiaCharateristicsChangedEventArgs;
             if (myTalraRiaCharateristicsChangedEventArgs != null)
             {
-                TalraRiaCharacteristics charecteristics = myTalraRiaCharateristicsChangedEventArgs.talraRiaCharacteristics;
-
-                updateFrom(charecteristics);
+                updateFrom(myTalraRiaCharateristicsChangedEventArgs.talraRiaCharacteristics);
             }
         }
 

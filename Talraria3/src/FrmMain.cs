@@ -308,14 +308,13 @@ namespace Talraria3
 
             string oldProcessName;
             ProcessInfo psInfo = CurrentProcess.GetCurrentProcessInfo;
-            CurrentProcess currentProcess = CurrentProcess.Instance;
 
             oldProcessName = this.currentProfile.ProcessName;
 
             // A foreground process with no profile of its own uses the default profile.
             if (this.currentProfile.ProcessName != psInfo.ProcessName)
             {
-                currentProcess.SetCurrentProcess();
+                CurrentProcess.Instance.SetCurrentProcess();
                 try
                 {
                     this.currentProfile = profiles[psInfo.ProcessName];
@@ -440,8 +439,7 @@ namespace Talraria3
                 return;
             }
 
-            TalraRiaAction action = dlg.talraRiaAction;
-            TalraRiaActionList newActionList = new TalraRiaActionList(action);
+            TalraRiaActionList newActionList = new TalraRiaActionList(dlg.talraRiaAction);
 
             newActionList.talraRiaKey = allTalraRiaKeyPress;
 
@@ -494,8 +492,7 @@ namespace Talraria3
             // shown, the list is rebuilt by hand.
             if (this.comboProfile.SelectedItem as TalraRiaProfile == profile)
             {
-                EventArgs e2 = new EventArgs();
-                comboProfile_SelectedIndexChanged(this.comboProfile, e2);
+                comboProfile_SelectedIndexChanged(this.comboProfile, new EventArgs());
             }
 
             string sMessage = string.Format(BaseForm.TranslateString(this, "valideQuickAssignment")
@@ -519,10 +516,7 @@ namespace Talraria3
                 return null; ;
             }
 
-            TalraRiaActionList actionList = parentProfile[displayActionList.ValueMember];
-            
-
-            return (actionList);
+            return parentProfile[displayActionList.ValueMember];
         }
 
 
@@ -750,10 +744,8 @@ namespace Talraria3
             }
             else
             {
-                string msg = "FrmMain.OnCompleteTalraRiaKeySequence" + Environment.NewLine + args.TalraRiaKeyPress.ToString()
-                    + Environment.NewLine + args.TalraRiaKeyPress.SuccessivePress;
-
-                Console.WriteLine(msg);
+                Console.WriteLine("FrmMain.OnCompleteTalraRiaKeySequence" + Environment.NewLine + args.TalraRiaKeyPress.ToString()
+                    + Environment.NewLine + args.TalraRiaKeyPress.SuccessivePress);
                 this.callAction(args.TalraRiaKeyPress);
             }
 
@@ -910,8 +902,6 @@ namespace Talraria3
         {
             this.lstBoxAction.Items.Clear();
 
-            object selectItem = this.comboProfile.SelectedItem;
-
             TalraRiaProfile profile = Commun.getProfileFromListBoxItem(this.comboProfile.SelectedItem, profiles);
             if (null == profile)
             {
@@ -1031,12 +1021,9 @@ namespace Talraria3
                 profile = profiles[TalraRiaProfile.NoProcessName];
             }
 
-            DisplayProfile display = new DisplayProfile(profile);
-
             // A new DisplayProfile is selected here, not the item stored in the combo, so the
             // selection depends on DisplayProfile equality matching the stored item.
-            this.comboProfile.SelectedItem = display;
-            display = null;
+            this.comboProfile.SelectedItem = new DisplayProfile(profile);
 
         }
 

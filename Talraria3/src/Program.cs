@@ -48,9 +48,7 @@ namespace Talraria3
                     if (x + 1 < args.Count())
                     {
                         ///si Parametre de langue et supperieur a la langue actuel
-                        string tmpCultureString = args[x + 1];
-                        System.Globalization.CultureInfo tmpCulture = new System.Globalization.CultureInfo(tmpCultureString);
-                        System.Windows.Forms.Application.CurrentCulture = tmpCulture;
+                        System.Windows.Forms.Application.CurrentCulture = new System.Globalization.CultureInfo(args[x + 1]);
                         
                     }
                 }
@@ -83,10 +81,9 @@ namespace Talraria3
             }
             NorsaFen.WinFormGlobalizator.Path = System.IO.Path.Combine(f_PathSetting, System.Windows.Forms.Application.CompanyName, System.Windows.Forms.Application.ProductName, "language");
 
-            string productName = Application.ProductName;
             // A count above one means this process is a second copy; it warns and exits before
             // starting a service or a form.
-            if (ProcessTool.CurrentProcess.GetNbInstence(productName) > 1)
+            if (ProcessTool.CurrentProcess.GetNbInstence(Application.ProductName) > 1)
             {
                 string strMessageBoxText = NorsaFen.TextGlobalizator.GetMessageString("Program.evenRunning", Application.ProductName, Application.CurrentCulture);
                 string strMessageBoxFormat = string.Format(strMessageBoxText, Application.ProductName);

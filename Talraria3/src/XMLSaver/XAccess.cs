@@ -37,9 +37,7 @@ namespace Talraria3.XMLSaver
         // ---- Constructeur -----
         internal  XAccess(string completeFileName)
         {
-            // Declaration
-            FileInfo tmpFileInfo = new FileInfo(completeFileName);
-            m_ComplitePath = tmpFileInfo.DirectoryName;
+            m_ComplitePath = new FileInfo(completeFileName).DirectoryName;
             m_CompliteFileName = completeFileName;
 
             // With the resolver set to null, external DTDs and entities are not fetched while

@@ -129,7 +129,6 @@ namespace Talraria3SetupUpdateAppDataStucture
 			}
 			catch ( Exception anException )
 			{
-				anException.GetType();
 				string error = "Talraria3SetupUpdateAppDataStucture.removeDirectory Directory.Delete false" + Environment.NewLine + "Message " + anException.Message + Environment.NewLine + "GetType " + anException.GetType() + Environment.NewLine + "directoryFullPath " + directoryFullPath;
 				Console.WriteLine( error ); MessageBox.Show( error, "Talraria3", MessageBoxButtons.OK, MessageBoxIcon.Warning );
 			}
@@ -175,7 +174,6 @@ namespace Talraria3SetupUpdateAppDataStucture
 			}
 			catch (Exception anException)
 			{
-				anException.GetType();
 				string error = "Talraria3SetupUpdateAppDataStucture.removeremoveTree Directory.Delete true"
 					+ Environment.NewLine + "Message " + anException.Message
 					+ Environment.NewLine + "GetType " + anException.GetType()

@@ -348,8 +348,7 @@ namespace DalvoVio
             
             char[] chars = new char[convertto.GetCharCount(result, 0, result.Length)];
             convertto.GetChars(result, 0, result.Length, chars, 0);
-            String ret = new string(chars, 0, chars.Length - 1);
-            return ret;
+            return new string(chars, 0, chars.Length - 1);
         }
         private byte deocdeUtf8ByteMessage(byte[] message)
         {
@@ -621,16 +620,14 @@ namespace DalvoVio.CompleteSequence
             // With no subscribers the combined press is dropped; the caller still resets its
             // state.
             if (OnQuickAssignement == null) return;
-            CompleteTalraRiaKeySequenceEventArgs eventArg = new CompleteTalraRiaKeySequenceEventArgs(new TalraRiaKeyPress(allTalraRiaKeyPress));
-            OnQuickAssignement(this, eventArg);
+            OnQuickAssignement(this, new CompleteTalraRiaKeySequenceEventArgs(new TalraRiaKeyPress(allTalraRiaKeyPress)));
         }
         private void emmitCompleteTalraRiaKeySequence(ref TalraRiaKeyPress allTalraRiaKeyPress)
         {
             if (OnCompleteTalraRiaKeySequence == null) return;
             // Handlers get a new TalraRiaKeyPress built from the combined one, not the caller's
             // instance.
-            CompleteTalraRiaKeySequenceEventArgs eventArg = new CompleteTalraRiaKeySequenceEventArgs(new TalraRiaKeyPress(allTalraRiaKeyPress));
-            OnCompleteTalraRiaKeySequence(this, eventArg);
+            OnCompleteTalraRiaKeySequence(this, new CompleteTalraRiaKeySequenceEventArgs(new TalraRiaKeyPress(allTalraRiaKeyPress)));
         }
     }
 }

@@ -35,11 +35,10 @@ namespace DalvoVio {
                     return;
                 }
 
-                TalraRiaTrame trame = TalraRiaTrame.createAskCharacteristicsTrame();
                 // The device's report is cast to TalraRiaOutputReport, so the device must create
                 // reports of that type.
                 TalraRiaOutputReport report = (TalraRiaOutputReport)talraRiaHandsetDevice.CreateOutputReport();
-                report.Trame = trame;
+                report.Trame = TalraRiaTrame.createAskCharacteristicsTrame();
                 talraRiaHandsetDevice.SendReport(report);
             }
             finally {
@@ -163,9 +162,8 @@ namespace DalvoVio {
                     // characteristics change is already caught when listeners react.
                     talraRiaHandsetDevice.OnDeviceRemoved += TalraRiaHandsetDeviceManager_OnDeviceRemoved;
                     talraRiaHandsetDevice.OnCharacteristicsChanged += TalraRiaHandsetDeviceManager_OnCharacteristicsChanged;
-                    TalraRiaFoundEventArgs talraRiaFoundEventArgs = new TalraRiaFoundEventArgs();
                     if (OnTalraRiaFound != null) {
-                        OnTalraRiaFound(this, talraRiaFoundEventArgs);
+                        OnTalraRiaFound(this, new TalraRiaFoundEventArgs());
                     }
                 }
                 else {
@@ -419,8 +417,7 @@ namespace DalvoVio {
         /// </summary>
         /// <param name="usbKeyMessage">The USB report</param>
         public void sendUSBKey(byte[] usbKeyMessage) {
-            TalraRiaTrame trame = TalraRiaTrame.createHIDKeyTrame(usbKeyMessage);
-            sendTrame(trame);
+            sendTrame(TalraRiaTrame.createHIDKeyTrame(usbKeyMessage));
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace Talraria3.XMLSaver
         {
             // on definir le noeud xKeyBoardActionNode_lstEvent
 
-            XmlNode xKeyBoardActionNode_lstEvent = xActionNode.NextSibling;   //1
+            XmlNode xKeyBoardActionNode_lstEvent = xActionNode.NextSibling;
 
             // on verifi le noeud de lstEvent
             if (xKeyBoardActionNode_lstEvent.NodeType != XmlNodeType.Element)
@@ -149,7 +149,7 @@ namespace Talraria3.XMLSaver
             for (XmlNode xKeyBoardActionNode_KeySequence = xKeyBoardActionNode_lstEvent.FirstChild; xKeyBoardActionNode_KeySequence != null; xKeyBoardActionNode_KeySequence = xKeyBoardActionNode_KeySequence.NextSibling)
             {
                 // on definir le noeud xKeyBoardActionNode_xPressKeysDuring
-                XmlNode xKeyBoardActionNode_xPressKeysDuring = xKeyBoardActionNode_KeySequence.FirstChild;   //1
+                XmlNode xKeyBoardActionNode_xPressKeysDuring = xKeyBoardActionNode_KeySequence.FirstChild;
 
                 // on verifi le noeud xKeyBoardActionNode_xPressKeysDuring
                 if (xKeyBoardActionNode_xPressKeysDuring.NodeType != XmlNodeType.Element)
@@ -277,7 +277,7 @@ namespace Talraria3.XMLSaver
         {
             // on definir le noeud xKeyBoardActionNode_lstEvent
 
-            XmlNode xKeyBoardActionNode_lstEvent = xActionNode.NextSibling;   //1
+            XmlNode xKeyBoardActionNode_lstEvent = xActionNode.NextSibling;
 
             // on verifi le noeud de lstEvent
             if (xKeyBoardActionNode_lstEvent.NodeType != XmlNodeType.Element)
@@ -313,7 +313,7 @@ namespace Talraria3.XMLSaver
             for (XmlNode xKeyBoardActionNode_KeySequence = xKeyBoardActionNode_lstEvent.FirstChild; xKeyBoardActionNode_KeySequence != null; xKeyBoardActionNode_KeySequence = xKeyBoardActionNode_KeySequence.NextSibling)
             {
                 // on definir le noeud xKeyBoardActionNode_xPressKeysDuring
-                XmlNode xKeyBoardActionNode_xPressKeysDuring = xKeyBoardActionNode_KeySequence.FirstChild;   //1
+                XmlNode xKeyBoardActionNode_xPressKeysDuring = xKeyBoardActionNode_KeySequence.FirstChild;
 
                 // on verifi le noeud xKeyBoardActionNode_xPressKeysDuring
                 if (xKeyBoardActionNode_xPressKeysDuring.NodeType != XmlNodeType.Element)
